@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ellerix{
+/// <summary>
+/// Credit screen with no behaviour beyond BaseUI.
+/// </summary>
+public class CreditUI : BaseUI {
+}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace submit
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class DebugWindow : MonoBehaviour
+    {
+    }
+}
