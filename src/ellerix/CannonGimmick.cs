@@ -65,7 +65,7 @@ namespace ellerix
 
 		private void Start()
 		{
-			layerMaskRock = LayerManager.Instance.getLayerMask( "Rock" );
+			layerMaskRock = LayerManager.Instance.getLayerMask( new string[]{ "Rock" } );
 		}
 
 		public override void Init( InfoGimmick info )

@@ -1584,7 +1584,7 @@ namespace ellerix
 				return;
 			}
 			
-			if(gimmickBalancePlate.GimmickPhase == BalancePlateGimmick.Phase.None)
+			if(gimmickBalancePlate.GimmickPhase == BalancePlateGimmick.Phase.Wait)
 			{
 				return;
 			}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ellerix.submit;
+using submit;
 
 namespace ellerix
 {

@@ -112,7 +112,7 @@ namespace ellerix{
 		public SoundPlayer GetSoundPlayer(string name)
 		{
 			SoundPlayerBase retPlayer = null;
-			if (OutSoundPlayer(name, out retPlayer))
+			if (OutSoundPlayer(name, ref retPlayer))
 				return retPlayer as SoundPlayer;
 			return null;
 		}
@@ -120,7 +120,7 @@ namespace ellerix{
 		public SoundGroup GetSoundGroup(string name)
 		{
 			SoundGroupBase retGroup = null;
-			if (OutSoundGroup(name, out retGroup))
+			if (OutSoundGroup(name, ref retGroup))
 				return retGroup as SoundGroup;
 			return null;
 		}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using ellerix;
-using ellerix.submit;
+using submit;
 
 namespace ellerix
 {

@@ -1,0 +1,34 @@
+using System.Reflection;
+using ellerix;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ellerix.Tests
+{
+    public class TimeManagerTests
+    {
+        [Fact]
+        public void PlayClockCountsFixedStepsStopsAndHoldsAtTimeMax()
+        {
+            Engine.Reset();
+            TimeManager time = new GameObject("TimeManager").AddComponent<TimeManager>();
+            typeof(TimeManager).GetField("m_TimeMax", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(time, 3f);
+            Engine.RunFrame();
+
+            time.Play();
+            Engine.RunFrames(150);
+            Assert.Equal(2, time.GameTime);
+
+            time.Stop();
+            Engine.RunFrames(120);
+            Assert.Equal(2, time.GameTime);
+
+            time.Play();
+            Engine.RunFrames(300);
+            Assert.Equal(3, time.GameTime);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+}
