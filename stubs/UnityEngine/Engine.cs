@@ -39,6 +39,7 @@ namespace UnityEngine
             PlayerPrefs.DeleteAll();
             Resources.Clear();
             Application.Reset();
+            Physics2D.Reset();
         }
 
         /// <summary>Runs one frame: Start, fixed steps with physics, Update, LateUpdate, Destroy.</summary>

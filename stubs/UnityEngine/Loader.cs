@@ -15,6 +15,7 @@
 //             "@path" another asset through Resources.Load; a Component-typed field takes that component of the
 //             object found. Blank art inline: a Sprite as "name", an AudioClip as { "name", "length" }. null is null.
 // Unknown keys and fields are errors. Fields are set after the whole file is built, so references may point forward.
+// A prefab stays outside the scene (a template for Instantiate); a scene's roots enter it in file order (Awake).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,14 +70,10 @@ namespace UnityEngine
             using (JsonDocument doc = Parse(file))
             {
                 Build build = new Build(file, true);
-                JsonElement json = doc.RootElement;
-                build.Keys(json, "scene", "objects");
+                build.Keys(doc.RootElement, "scene", "objects");
                 JsonElement objects;
-                if (!json.TryGetProperty("objects", out objects) || objects.ValueKind != JsonValueKind.Array)
-                {
-                    throw build.Error("scene", "needs \"objects\": [ ... ]");
-                }
-                foreach (JsonElement o in objects.EnumerateArray()) build.Tree(o, null, null, "");
+                if (!doc.RootElement.TryGetProperty("objects", out objects)) throw build.Error("scene", "needs \"objects\": [ ... ]");
+                foreach (JsonElement o in build.Items(doc.RootElement, "objects", "scene")) build.Tree(o, null, null, "");
                 build.SetAllFields();
                 foreach (GameObject root in build.roots) Engine.Enter(root);
             }
@@ -100,6 +97,14 @@ namespace UnityEngine
             }
         }
 
+        static readonly Dictionary<Type, (int min, int max, Func<float[], object> make)> vectors = new Dictionary<Type, (int, int, Func<float[], object>)>
+        {
+            { typeof(Vector2), (2, 2, a => new Vector2(a[0], a[1])) },
+            { typeof(Vector3), (2, 3, a => new Vector3(a[0], a[1], a.Length > 2 ? a[2] : 0f)) },
+            { typeof(Color), (3, 4, a => new Color(a[0], a[1], a[2], a.Length > 3 ? a[3] : 1f)) },
+            { typeof(Rect), (4, 4, a => new Rect(a[0], a[1], a[2], a[3])) },
+        };
+
         /// <summary>One file being read: its objects, and the fields to set once they all exist.</summary>
         sealed class Build
         {
@@ -121,49 +126,59 @@ namespace UnityEngine
 
             internal void Keys(JsonElement json, string where, params string[] allowed)
             {
-                if (json.ValueKind != JsonValueKind.Object) throw Error(where, "expected a JSON object, found " + json.ValueKind);
+                if (json.ValueKind != JsonValueKind.Object) throw Error(where, "expected a JSON object, found " + json);
                 foreach (JsonProperty p in json.EnumerateObject())
                 {
                     if (!allowed.Contains(p.Name)) throw Error(where, "unknown key \"" + p.Name + "\"");
                 }
             }
 
-            // ---- first pass: the tree ----
+            T Get<T>(JsonElement json, string key, string where, T fallback)
+            {
+                JsonElement v;
+                return json.TryGetProperty(key, out v) ? (T)Value(v, typeof(T), null, where + "." + key) : fallback;
+            }
+
+            internal IEnumerable<JsonElement> Items(JsonElement json, string key, string where)
+            {
+                JsonElement v;
+                if (!json.TryGetProperty(key, out v)) return Enumerable.Empty<JsonElement>();
+                if (v.ValueKind != JsonValueKind.Array) throw Error(where, "\"" + key + "\" must be an array");
+                return v.EnumerateArray().ToList();
+            }
+
+            // ---- first pass: the tree, outside the scene ----
 
             internal GameObject Tree(JsonElement json, GameObject parent, string defaultName, string parentPath)
             {
-                string where = parentPath == "" ? "(root)" : parentPath;
-                Keys(json, where, "name", "active", "layer", "tag", "position", "rotation", "scale", "components", "children");
-                JsonElement v;
-                string name = Str(json, "name", where) ?? defaultName;
-                if (name == null) throw Error(where, "an object needs a \"name\"");
+                string name = (json.ValueKind == JsonValueKind.Object ? Get<string>(json, "name", parentPath, null) : null) ?? defaultName;
+                if (name == null) throw Error(parentPath == "" ? "(root)" : parentPath, "each object needs a \"name\"");
                 string path = parentPath == "" ? name : parentPath + "/" + name;
+                Keys(json, path, "name", "active", "layer", "tag", "position", "rotation", "scale", "components", "children");
                 GameObject go = new GameObject(name, false);
                 Transform t = go.transform;
                 if (parent != null) t.SetParent(parent.transform, false);
                 else roots.Add(go);
+                JsonElement v;
                 if (json.TryGetProperty("layer", out v))
                 {
-                    go.layer = v.ValueKind == JsonValueKind.Number ? (int)Value(v, typeof(int), null, path + " layer")
-                        : LayerMask.NameToLayer((string)Value(v, typeof(string), null, path + " layer"));
+                    go.layer = v.ValueKind == JsonValueKind.Number ? Get(json, "layer", path, 0) : LayerMask.NameToLayer(Get(json, "layer", path, ""));
                 }
-                if (json.TryGetProperty("tag", out v)) go.tag = (string)Value(v, typeof(string), null, path + " tag");
-                if (json.TryGetProperty("position", out v)) t.localPosition = (Vector3)Value(v, typeof(Vector3), null, path + " position");
-                if (json.TryGetProperty("rotation", out v)) t.localRotation = (Quaternion)Value(v, typeof(Quaternion), null, path + " rotation");
+                go.tag = Get(json, "tag", path, go.tag);
+                t.localPosition = Get(json, "position", path, Vector3.zero);
+                t.localRotation = Get(json, "rotation", path, Quaternion.identity);
                 if (json.TryGetProperty("scale", out v))
                 {
-                    float[] s = Floats(v, 2, 3, path + " scale");
+                    float[] s = Floats(v, 2, 3, path + ".scale");
                     t.localScale = new Vector3(s[0], s[1], s.Length > 2 ? s[2] : 1f);
                 }
-                if (json.TryGetProperty("active", out v) && !(bool)Value(v, typeof(bool), null, path + " active")) go.SetActive(false);
+                if (!Get(json, "active", path, true)) go.SetActive(false);
                 HashSet<Component> claimed = new HashSet<Component>();
                 foreach (JsonElement c in Items(json, "components", path))
                 {
-                    if (c.ValueKind != JsonValueKind.Object || !c.TryGetProperty("type", out v) || v.ValueKind != JsonValueKind.String)
-                    {
-                        throw Error(path, "a component needs a \"type\"");
-                    }
-                    Type type = FindType(v.GetString(), typeof(Component), path);
+                    string typeName = c.ValueKind == JsonValueKind.Object ? Get<string>(c, "type", path, null) : null;
+                    if (typeName == null) throw Error(path, "each component needs a \"type\"");
+                    Type type = FindType(typeName, typeof(Component), path);
                     Component comp = go.components.FirstOrDefault(x => x.GetType() == type && !claimed.Contains(x)) ?? go.AddComponent(type);
                     claimed.Add(comp);
                     pending.Add((comp, c, path + " [" + type.Name + "]"));
@@ -172,25 +187,10 @@ namespace UnityEngine
                 return go;
             }
 
-            string Str(JsonElement json, string key, string where)
-            {
-                JsonElement v;
-                return json.TryGetProperty(key, out v) ? (string)Value(v, typeof(string), null, where + "." + key) : null;
-            }
-
-            IEnumerable<JsonElement> Items(JsonElement json, string key, string where)
-            {
-                JsonElement v;
-                if (!json.TryGetProperty(key, out v)) return Enumerable.Empty<JsonElement>();
-                if (v.ValueKind != JsonValueKind.Array) throw Error(where, "\"" + key + "\" must be an array");
-                return v.EnumerateArray().ToList();
-            }
-
             internal Object Asset(JsonElement json, string last)
             {
-                Type type = FindType(json.GetProperty("type").GetString(), typeof(Object), "asset");
-                JsonElement v;
-                string name = Str(json, "name", "asset") ?? last;
+                Type type = FindType(Get<string>(json, "type", "asset", null), typeof(Object), "asset");
+                string name = Get(json, "name", "asset", last);
                 if (type == typeof(Sprite))
                 {
                     Keys(json, "Sprite", "type", "name");
@@ -199,8 +199,7 @@ namespace UnityEngine
                 if (type == typeof(AudioClip))
                 {
                     Keys(json, "AudioClip", "type", "name", "length");
-                    float length = json.TryGetProperty("length", out v) ? (float)Value(v, typeof(float), null, "length") : 0f;
-                    return new AudioClip(name, length);
+                    return new AudioClip(name, Get(json, "length", "AudioClip", 0f));
                 }
                 if (!typeof(ScriptableObject).IsAssignableFrom(type)) throw Error("asset", type.Name + " is not a ScriptableObject, Sprite or AudioClip (a prefab needs \"components\")");
                 ScriptableObject asset = (ScriptableObject)Activator.CreateInstance(type, true);
@@ -234,7 +233,7 @@ namespace UnityEngine
 
             void SetFields(object target, JsonElement json, string where, bool skipType)
             {
-                if (json.ValueKind != JsonValueKind.Object) throw Error(where, "expected a JSON object, found " + json.ValueKind);
+                if (json.ValueKind != JsonValueKind.Object) throw Error(where, "expected a JSON object, found " + json);
                 foreach (JsonProperty p in json.EnumerateObject())
                 {
                     if (skipType && p.Name == "type") continue;
@@ -274,42 +273,27 @@ namespace UnityEngine
                 }
                 if (t.IsEnum)
                 {
-                    if (v.ValueKind == JsonValueKind.Number) return Enum.ToObject(t, Integer(v, typeof(long), where));
+                    if (v.ValueKind == JsonValueKind.Number) return Enum.ToObject(t, (long)Value(v, typeof(long), null, where));
                     string s = Expect(v, JsonValueKind.String, t, where).GetString();
+                    object e;
+                    if (!Enum.TryParse(t, s, out e)) throw Error(where, "no " + t.Name + "." + s + " (one of " + string.Join(", ", Enum.GetNames(t)) + ")");
+                    return e;
+                }
+                if (t.IsPrimitive && t != typeof(char) && t != typeof(IntPtr) && t != typeof(UIntPtr))
+                {
+                    Expect(v, JsonValueKind.Number, t, where);
+                    long l;
                     try
                     {
-                        return Enum.Parse(t, s);
+                        if (t == typeof(float) || t == typeof(double)) return Convert.ChangeType(v.GetDouble(), t, CultureInfo.InvariantCulture);
+                        if (v.TryGetInt64(out l)) return Convert.ChangeType(l, t, CultureInfo.InvariantCulture);
                     }
-                    catch (ArgumentException)
+                    catch (OverflowException)
                     {
-                        throw Error(where, "no " + t.Name + "." + s + " (one of " + string.Join(", ", Enum.GetNames(t)) + ")");
                     }
+                    throw Error(where, v + " is not a whole number that fits a " + t.Name);
                 }
-                if (t == typeof(float) || t == typeof(double) || t == typeof(decimal))
-                {
-                    return Convert.ChangeType(Expect(v, JsonValueKind.Number, t, where).GetDouble(), t, CultureInfo.InvariantCulture);
-                }
-                if (t.IsPrimitive && t != typeof(char) && t != typeof(IntPtr) && t != typeof(UIntPtr)) return Integer(v, t, where);
-                if (t == typeof(Vector2))
-                {
-                    float[] a = Floats(v, 2, 2, where);
-                    return new Vector2(a[0], a[1]);
-                }
-                if (t == typeof(Vector3))
-                {
-                    float[] a = Floats(v, 2, 3, where);
-                    return new Vector3(a[0], a[1], a.Length > 2 ? a[2] : 0f);
-                }
-                if (t == typeof(Color))
-                {
-                    float[] a = Floats(v, 3, 4, where);
-                    return new Color(a[0], a[1], a[2], a.Length > 3 ? a[3] : 1f);
-                }
-                if (t == typeof(Rect))
-                {
-                    float[] a = Floats(v, 4, 4, where);
-                    return new Rect(a[0], a[1], a[2], a[3]);
-                }
+                if (vectors.ContainsKey(t)) return vectors[t].make(Floats(v, vectors[t].min, vectors[t].max, where));
                 if (t == typeof(Quaternion)) return Quaternion.Euler(0f, 0f, (float)Value(v, typeof(float), null, where));
                 bool isList = t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
                 if (t.IsArray || isList)
@@ -317,15 +301,13 @@ namespace UnityEngine
                     Type element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
                     List<object> items = Expect(v, JsonValueKind.Array, t, where).EnumerateArray()
                         .Select((e, i) => Value(e, element, null, where + "[" + i + "]")).ToList();
-                    if (isList)
+                    IList list = t.IsArray ? Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(t);
+                    for (int i = 0; i < items.Count; i++)
                     {
-                        IList list = (IList)Activator.CreateInstance(t);
-                        foreach (object item in items) list.Add(item);
-                        return list;
+                        if (t.IsArray) list[i] = items[i];
+                        else list.Add(items[i]);
                     }
-                    Array array = Array.CreateInstance(element, items.Count);
-                    for (int i = 0; i < items.Count; i++) array.SetValue(items[i], i);
-                    return array;
+                    return list;
                 }
                 if (v.ValueKind == JsonValueKind.Object && Serialization.IsSerializable(t))
                 {
@@ -334,29 +316,13 @@ namespace UnityEngine
                     SetFields(value, v, where, false);
                     return value;
                 }
-                throw Error(where, "cannot read a " + t.Name + " from " + v.ValueKind);
+                throw Error(where, "cannot read a " + t.Name + " from " + v);
             }
 
             JsonElement Expect(JsonElement v, JsonValueKind kind, Type t, string where)
             {
                 if (v.ValueKind != kind) throw Error(where, "a " + t.Name + " needs a JSON " + kind.ToString().ToLowerInvariant() + ", found " + v);
                 return v;
-            }
-
-            object Integer(JsonElement v, Type t, string where)
-            {
-                long l;
-                ulong u;
-                Expect(v, JsonValueKind.Number, t, where);
-                try
-                {
-                    if (v.TryGetInt64(out l)) return Convert.ChangeType(l, t, CultureInfo.InvariantCulture);
-                    if (v.TryGetUInt64(out u)) return Convert.ChangeType(u, t, CultureInfo.InvariantCulture);
-                }
-                catch (OverflowException)
-                {
-                }
-                throw Error(where, v + " is not a whole number that fits a " + t.Name);
             }
 
             float[] Floats(JsonElement v, int min, int max, string where)
@@ -369,6 +335,8 @@ namespace UnityEngine
                 return v.EnumerateArray().Select(e => e.GetSingle()).ToArray();
             }
 
+            // ---- references ----
+
             object Reference(JsonElement v, Type t, string where)
             {
                 if (v.ValueKind == JsonValueKind.String)
@@ -380,10 +348,9 @@ namespace UnityEngine
                 if (v.ValueKind == JsonValueKind.Object && t == typeof(AudioClip))
                 {
                     Keys(v, where, "name", "length");
-                    JsonElement length;
-                    string name = Str(v, "name", where);
+                    string name = Get<string>(v, "name", where, null);
                     if (name == null) throw Error(where, "an AudioClip needs a \"name\"");
-                    return new AudioClip(name, v.TryGetProperty("length", out length) ? (float)Value(length, typeof(float), null, where + ".length") : 0f);
+                    return new AudioClip(name, Get(v, "length", where, 0f));
                 }
                 throw Error(where, "a " + t.Name + " needs \"#path\" or \"@asset\", found " + v);
             }
@@ -405,8 +372,7 @@ namespace UnityEngine
                 else if (scene && path != "")
                 {
                     int slash = path.IndexOf('/');
-                    string first = slash < 0 ? path : path.Substring(0, slash);
-                    GameObject root = roots.FirstOrDefault(r => r.name == first);
+                    GameObject root = roots.FirstOrDefault(r => r.name == (slash < 0 ? path : path.Substring(0, slash)));
                     if (root != null) found = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
                 }
                 if (found == null) throw Error(where, "no object " + s + " in this file");
@@ -436,7 +402,8 @@ namespace UnityEngine
                 {
                     string at = where + "[" + i++ + "]";
                     Keys(call, at, "target", "component", "method");
-                    string target = Str(call, "target", at), method = Str(call, "method", at), component = Str(call, "component", at);
+                    string target = Get<string>(call, "target", at, null), method = Get<string>(call, "method", at, null);
+                    string component = Get<string>(call, "component", at, null);
                     if (target == null || method == null) throw Error(at, "a call needs a \"target\" and a \"method\"");
                     Object o = Find(target, at);
                     if (component != null) o = Cast(o, FindType(component, typeof(Component), at), target, at);
@@ -448,9 +415,9 @@ namespace UnityEngine
 
             static bool HasMethod(Type type, string name)
             {
+                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 for (Type t = type; t != null; t = t.BaseType)
                 {
-                    const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                     if (t.GetMethod(name, flags, null, Type.EmptyTypes, null) != null) return true;
                 }
                 return false;
