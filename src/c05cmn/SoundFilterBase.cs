@@ -127,9 +127,9 @@ namespace c05cmn
 
 	void setVariablesLowPassFilter ()
 	{
-		// Example: 440 Hz at 44100 Hz gives w0 ≈ 0.0627 rad, so sin ≈ 0.0627 and alpha ≈ 0.125
+		// Example: 440 Hz at 44100 Hz gives w0 ≈ 0.0627 rad, so sin ≈ 0.0627 and alpha ≈ 0.0313
 		// when q is 1.
-		float alpha = Mathf.Sin (2 * Mathf.PI * mCurrentFreq / mSamplerate) * (2 * mCurrentQ);
+		float alpha = Mathf.Sin (2 * Mathf.PI * mCurrentFreq / mSamplerate) / (2 * mCurrentQ);
 		float norm = 1 + alpha;
 		float a1 = -2 * Mathf.Cos (2 * Mathf.PI * mCurrentFreq / mSamplerate);
 		float a2 = 1 - alpha;
@@ -146,7 +146,7 @@ namespace c05cmn
 
 	void setVariablesHighPassFilter ()
 	{
-		float alpha = Mathf.Sin (2 * Mathf.PI * mCurrentFreq / mSamplerate) * (2 * mCurrentQ);
+		float alpha = Mathf.Sin (2 * Mathf.PI * mCurrentFreq / mSamplerate) / (2 * mCurrentQ);
 		float norm = 1 + alpha;
 		float a1 = -2 * Mathf.Cos (2 * Mathf.PI * mCurrentFreq / mSamplerate);
 		float a2 = 1 - alpha;

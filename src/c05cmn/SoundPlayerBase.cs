@@ -138,9 +138,7 @@ namespace c05cmn
                     DebugLog("Pause-Play", debugFooter);
                 }
             }
-            // Checked after the pause branch on purpose: a delay resume sets STOP and so falls
-            // through to an immediate restart from the beginning.
-            if (IsStop())
+            else if (IsStop())
             {
                 Reset();
                 audios.Play();
@@ -659,6 +657,7 @@ namespace c05cmn
             }
             // Settings must exist before Reset, because ResetPitch reads Current.Pitch.
             InitSetting();
+            Setting(0);
             Reset();
         }
 

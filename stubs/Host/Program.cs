@@ -63,7 +63,7 @@ static class Program
             case "click":
             case "press":
             case "release":
-                GameObject target = Find(rest);
+                GameObject target = Engine.Find(rest);
                 if (target == null)
                 {
                     Console.WriteLine("no object " + rest);
@@ -126,18 +126,6 @@ static class Program
         throw new DirectoryNotFoundException("src/Assets not found above " + Directory.GetCurrentDirectory());
     }
 
-    /// <summary>An object by its path from a scene root, active or not.</summary>
-    static GameObject Find(string path)
-    {
-        string[] parts = path.Split('/');
-        foreach (GameObject root in Engine.Roots().Where(r => r.name == parts[0]))
-        {
-            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
-            if (t != null) return t.gameObject;
-        }
-        return null;
-    }
-
     static string PathOf(Transform t)
     {
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
@@ -160,7 +148,7 @@ static class Program
 
     static void LookObject(string path)
     {
-        GameObject go = Find(path);
+        GameObject go = Engine.Find(path);
         if (go == null)
         {
             Console.WriteLine("no object " + path);

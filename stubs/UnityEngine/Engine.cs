@@ -149,6 +149,14 @@ namespace UnityEngine
         {
             Type found;
             if (types.TryGetValue(name, out found)) return found;
+            foreach (string dll in System.IO.Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+            {
+                string assembly = System.IO.Path.GetFileNameWithoutExtension(dll);
+                if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == assembly))
+                {
+                    try { Assembly.LoadFrom(dll); } catch (BadImageFormatException) { }
+                }
+            }
             found = AppDomain.CurrentDomain.GetAssemblies()
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
                 .Where(t => typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && (t.FullName == name || t.Name == name))
@@ -161,9 +169,10 @@ namespace UnityEngine
 
         // ---- entering the scene, activation, enabling ----
 
-        internal static void Enter(GameObject root)
+        /// <summary>Puts whole trees into the scene, then sends Awake in their order, as a scene load does.</summary>
+        internal static void Enter(params GameObject[] roots)
         {
-            List<GameObject> tree = root.Tree(false).Where(g => !g.inScene).ToList();
+            List<GameObject> tree = roots.SelectMany(r => r.Tree(false)).Where(g => !g.inScene).ToList();
             foreach (GameObject go in tree)
             {
                 go.inScene = true;
@@ -255,6 +264,26 @@ namespace UnityEngine
         public static List<GameObject> Roots()
         {
             return objects.Where(g => !g.destroyed && g.transform.parent == null).ToList();
+        }
+
+        /// <summary>
+        /// An object by its path from a scene root ("Game/GameScene(Clone)/TitleUI(Clone)"), active or not;
+        /// "Name[2]" is the third of the siblings so named.
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            IEnumerable<Transform> level = Roots().Select(r => r.transform);
+            Transform found = null;
+            foreach (string part in path.Split('/'))
+            {
+                int open = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+                string name = open > 0 ? part.Substring(0, open) : part;
+                int index = open > 0 ? int.Parse(part.Substring(open + 1, part.Length - open - 2)) : 0;
+                found = level.Where(t => t.name == name).Skip(index).FirstOrDefault();
+                if (found == null) return null;
+                level = found.children;
+            }
+            return found.gameObject;
         }
 
         // ---- Instantiate ----

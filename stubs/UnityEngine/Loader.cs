@@ -4,7 +4,8 @@
 // GameObject: { "name", "active": bool, "layer": "LayerName", "tag", "position": [x, y(, z)] (local),
 //               "rotation": zDegrees (local), "scale": [x, y(, z)], "components": [...], "children": [GameObject...] }
 //             all keys but "name" optional (a prefab root's name defaults to the last path segment).
-// Component:  { "type": "Class" or "Namespace.Class", "<serialized field name>": value, ... }; an existing component
+// Component:  { "type": "Class" or "Namespace.Class", "<serialized field name>": value, ... } ("class" instead of
+//             "type" when the component has a field named type); an existing component
 //             of exactly that type (e.g. from RequireComponent) is reused; "RectTransform" may set "sizeDelta";
 //             a disabled Behaviour: "isEnabled": false.
 // Asset:      { "type": "SomeScriptableObject", fields... } | { "type": "Sprite", "name" } | { "type": "AudioClip", "name", "length" }
@@ -63,9 +64,10 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A scene by name from Root/Scenes, or a test's own scene file by its full path.</summary>
         internal static void LoadScene(string name)
         {
-            string file = FilePath("Scenes", name);
+            string file = Path.IsPathRooted(name) ? name : FilePath("Scenes", name);
             if (!File.Exists(file)) throw new FileNotFoundException("no scene '" + name + "' (" + file + ")", file);
             using (JsonDocument doc = Parse(file))
             {
@@ -75,7 +77,7 @@ namespace UnityEngine
                 if (!doc.RootElement.TryGetProperty("objects", out objects)) throw build.Error("scene", "needs \"objects\": [ ... ]");
                 foreach (JsonElement o in build.Items(doc.RootElement, "objects", "scene")) build.Tree(o, null, null, "");
                 build.SetAllFields();
-                foreach (GameObject root in build.roots) Engine.Enter(root);
+                Engine.Enter(build.roots.ToArray());
             }
         }
 
@@ -176,7 +178,7 @@ namespace UnityEngine
                 HashSet<Component> claimed = new HashSet<Component>();
                 foreach (JsonElement c in Items(json, "components", path))
                 {
-                    string typeName = c.ValueKind == JsonValueKind.Object ? Get<string>(c, "type", path, null) : null;
+                    string typeName = c.ValueKind == JsonValueKind.Object ? Get<string>(c, "class", path, null) ?? Get<string>(c, "type", path, null) : null;
                     if (typeName == null) throw Error(path, "each component needs a \"type\"");
                     Type type = FindType(typeName, typeof(Component), path);
                     Component comp = go.components.FirstOrDefault(x => x.GetType() == type && !claimed.Contains(x)) ?? go.AddComponent(type);
@@ -236,7 +238,7 @@ namespace UnityEngine
                 if (json.ValueKind != JsonValueKind.Object) throw Error(where, "expected a JSON object, found " + json);
                 foreach (JsonProperty p in json.EnumerateObject())
                 {
-                    if (skipType && p.Name == "type") continue;
+                    if (skipType && (p.Name == "class" || p.Name == "type" && !json.TryGetProperty("class", out _))) continue;
                     FieldInfo f = FindField(target.GetType(), p.Name, where);
                     f.SetValue(target, Value(p.Value, f.FieldType, f.GetValue(target), where + "." + p.Name));
                 }

@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace ellerix.Tests
+{
+    /// <summary>Runs the game as the host does: the Game scene from the placeholders, input, frames.</summary>
+    static class Play
+    {
+        public static readonly string Assets = FindAssets();
+
+        static string FindAssets()
+        {
+            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            {
+                string assets = Path.Combine(d.FullName, "src", "Assets");
+                if (Directory.Exists(assets)) return assets;
+            }
+            throw new DirectoryNotFoundException("src/Assets");
+        }
+
+        /// <summary>A fresh engine with the given scene loaded (Game unless named); prefs set by the caller survive.</summary>
+        public static void Load(string scene = "Game", Action prefs = null)
+        {
+            Engine.Reset();
+            Loader.Root = Assets;
+            if (prefs != null) prefs();
+            Application.LoadLevel(scene);
+        }
+
+        /// <summary>Boots the Game scene to its title.</summary>
+        public static GameScene Boot(Action prefs = null)
+        {
+            Load("Game", prefs);
+            Until(() => Scene != null && Scene.State == GameScene.StateType.Title);
+            return Scene;
+        }
+
+        public static GameScene Scene { get { return UnityEngine.Object.FindObjectOfType<GameScene>(); } }
+
+        /// <summary>Runs frames until the condition holds; fails after the limit.</summary>
+        public static void Until(Func<bool> done, int limit = 3000)
+        {
+            for (int i = 0; i < limit; i++)
+            {
+                if (done()) return;
+                Engine.RunFrame();
+            }
+            Assert.Fail("condition not met in " + limit + " frames; errors: " + string.Join("\n", Engine.Errors));
+        }
+
+        public static GameObject Find(string path)
+        {
+            GameObject go = Engine.Find(path);
+            Assert.True(go != null, "no object " + path);
+            return go;
+        }
+
+        public static void Click(string path)
+        {
+            EventSystem.Click(Find(path));
+            Engine.RunFrame();
+            Assert.EndsWith("taken", EventSystem.lastResult);
+        }
+    }
+}
