@@ -34,6 +34,9 @@ namespace UnityEngine
         /// <summary>The folder that holds Resources/ and Scenes/ (src/Assets).</summary>
         public static string Root;
 
+        /// <summary>A folder laid like Root whose files take the place of Root's (a test's own stages).</summary>
+        public static string Overlay;
+
         static readonly HashSet<string> loading = new HashSet<string>();
         static readonly JsonDocumentOptions options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
 
@@ -84,7 +87,8 @@ namespace UnityEngine
         static string FilePath(string folder, string path)
         {
             if (Root == null) throw new InvalidOperationException("Loader.Root is not set (the folder holding Resources/ and Scenes/)");
-            return Path.Combine(Root, folder, path + ".json");
+            string over = Overlay == null ? null : Path.Combine(Overlay, folder, path + ".json");
+            return over != null && File.Exists(over) ? over : Path.Combine(Root, folder, path + ".json");
         }
 
         static JsonDocument Parse(string file)

@@ -21,19 +21,23 @@ namespace ellerix.Tests
             throw new DirectoryNotFoundException("src/Assets");
         }
 
-        /// <summary>A fresh engine with the given scene loaded (Game unless named); prefs set by the caller survive.</summary>
-        public static void Load(string scene = "Game", Action prefs = null)
+        /// <summary>
+        /// A fresh engine with the given scene loaded (Game unless named); prefs set by the caller survive.
+        /// An overlay (a folder under tests/ellerix.Tests/Stages) replaces placeholder files with a test's own.
+        /// </summary>
+        public static void Load(string scene = "Game", Action prefs = null, string overlay = null)
         {
             Engine.Reset();
             Loader.Root = Assets;
+            Loader.Overlay = overlay == null ? null : Path.Combine(Assets, "..", "..", "tests", "ellerix.Tests", "Stages", overlay);
             if (prefs != null) prefs();
             Application.LoadLevel(scene);
         }
 
         /// <summary>Boots the Game scene to its title.</summary>
-        public static GameScene Boot(Action prefs = null)
+        public static GameScene Boot(Action prefs = null, string overlay = null)
         {
-            Load("Game", prefs);
+            Load("Game", prefs, overlay);
             Until(() => Scene != null && Scene.State == GameScene.StateType.Title);
             return Scene;
         }
