@@ -146,6 +146,22 @@ static class Program
         }
     }
 
+    /// <summary>What a user would see of a component: its sprite and alpha, text or animation state.</summary>
+    static string Detail(Component c)
+    {
+        SpriteRenderer sr = c as SpriteRenderer;
+        Image image = c as Image;
+        Text text = c as Text;
+        Animator animator = c as Animator;
+        if (sr != null) return ": " + (sr.sprite != null ? sr.sprite.name : "no sprite") + ", alpha " + sr.color.a.ToString("0.##", CultureInfo.InvariantCulture);
+        if (image != null) return ": " + (image.sprite != null ? image.sprite.name : "no sprite") + ", alpha " + image.color.a.ToString("0.##", CultureInfo.InvariantCulture);
+        if (text != null) return ": " + text.text.Replace("\n", " / ");
+        if (animator != null) return ": " + animator.currentState;
+        AudioSource audio = c as AudioSource;
+        if (audio != null) return ": " + (audio.isPlaying ? "playing" : audio.time > 0 ? "paused" : "stopped") + ", volume " + audio.volume.ToString("0.##", CultureInfo.InvariantCulture);
+        return "";
+    }
+
     static void LookObject(string path)
     {
         GameObject go = Engine.Find(path);
@@ -157,10 +173,11 @@ static class Program
         Vector3 p = go.transform.position;
         Console.WriteLine(PathOf(go.transform) + " at (" + p.x.ToString("0.#", CultureInfo.InvariantCulture) + ", " + p.y.ToString("0.#", CultureInfo.InvariantCulture) + ")"
             + (go.activeInHierarchy ? " active" : go.activeSelf ? " inactive parent" : " inactive") + ", layer " + LayerMask.LayerToName(go.layer));
+        Console.WriteLine("  rotation " + go.transform.eulerAngles.z.ToString("0.#", CultureInfo.InvariantCulture) + ", scale " + go.transform.localScale.x.ToString("0.##", CultureInfo.InvariantCulture));
         foreach (Component c in go.GetComponents<Component>())
         {
             Behaviour b = c as Behaviour;
-            Console.WriteLine("  " + c.GetType().FullName + (b != null && !b.enabled ? " (disabled)" : ""));
+            Console.WriteLine("  " + c.GetType().FullName + (b != null && !b.enabled ? " (disabled)" : "") + Detail(c));
         }
         foreach (Transform child in go.transform)
         {
