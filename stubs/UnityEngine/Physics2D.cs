@@ -1,7 +1,14 @@
 // Stand-in for Unity's 2D physics (Physics2D, Collider2D and its shapes, Rigidbody2D, the hit and
-// contact types). Plain geometry, no forces and no collision response: colliders are axis-aligned
-// boxes and circles (a polygon by its bounds), bodies move by their velocity each fixed step, and
-// overlaps send the trigger and collision messages with a contact normal.
+// contact types). Plain geometry, no forces (no gravity, bounce, friction or turning response):
+// - shapes: circles, and boxes and polygons as polygons in world space (a box turns and scales with its
+//   transform); overlaps take a polygon as convex (separating axes), casts take it edge by edge;
+// - Raycast and CircleCast hit the nearest edge with that edge's normal (a circle cast rounds the corners);
+//   a cast that starts inside a collider hits it at distance 0 with the normal against the direction;
+// - each fixed step, bodies move by their velocity (or MovePosition/MoveRotation); then each awake
+//   non-kinematic body is pushed out of the solid colliders it overlaps (static ones and other bodies')
+//   along the contact normal, two such bodies sharing the push, and loses its velocity into the surface,
+//   so a body pressed on a floor rests on it; then overlaps, shapes within Skin counting as touching,
+//   send the enter/stay/exit trigger and collision messages with one contact and its normal.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -47,11 +54,8 @@ namespace UnityEngine
 
         internal override bool GetShape(ref ColliderShape s)
         {
-            Vector2 scale = AbsScale(transform);
-            s.c = transform.TransformPoint(center);
-            s.h = new Vector2(Mathf.Abs(size.x) * scale.x, Mathf.Abs(size.y) * scale.y) * 0.5f;
-            s.r = -1;
-            return true;
+            Vector2 e = new Vector2(Mathf.Abs(size.x), Mathf.Abs(size.y)) * 0.5f;
+            return s.SetPolygon(transform, new[] { center - e, center + new Vector2(e.x, -e.y), center + e, center + new Vector2(-e.x, e.y) });
         }
     }
 
@@ -66,6 +70,7 @@ namespace UnityEngine
             s.c = transform.TransformPoint(center);
             s.r = Mathf.Abs(radius) * Mathf.Max(scale.x, scale.y);
             s.h = new Vector2(s.r, s.r);
+            s.p = null;
             return true;
         }
     }
@@ -74,36 +79,99 @@ namespace UnityEngine
     {
         public Vector2[] points = new Vector2[0];
 
-        // Only the world bounds of the points are used.
         internal override bool GetShape(ref ColliderShape s)
         {
-            if (points == null || points.Length == 0) return false;
-            Vector2 min = new Vector2(float.MaxValue, float.MaxValue), max = -min;
-            foreach (Vector2 p in points)
-            {
-                Vector2 w = transform.TransformPoint(p);
-                min = new Vector2(Mathf.Min(min.x, w.x), Mathf.Min(min.y, w.y));
-                max = new Vector2(Mathf.Max(max.x, w.x), Mathf.Max(max.y, w.y));
-            }
-            s.c = (min + max) * 0.5f;
-            s.h = (max - min) * 0.5f;
-            s.r = -1;
-            return true;
+            return points != null && points.Length >= 3 && s.SetPolygon(transform, points);
         }
     }
 
-    // A collider's world shape: a box (centre, half size) or a circle (r >= 0, h = (r, r)).
+    // A collider's world shape: a circle (r >= 0) or a polygon (r = -1, corners p counter-clockwise);
+    // c and h are the centre and half size of its bounds.
     internal struct ColliderShape
     {
         internal Collider2D col;
         internal Rigidbody2D body;
         internal Vector2 c, h;
         internal float r;
+        internal Vector2[] p;
 
         internal bool Circle { get { return r >= 0; } }
         internal Vector2 Min { get { return c - h; } }
         internal Vector2 Max { get { return c + h; } }
         internal bool Awake { get { return body != null && !body.sleeping; } }
+        internal bool Movable { get { return Awake && !body.isKinematic && !col.isTrigger; } }
+
+        internal bool SetPolygon(Transform t, Vector2[] local)
+        {
+            p = new Vector2[local.Length];
+            Vector2 min = new Vector2(float.MaxValue, float.MaxValue), max = -min;
+            float area = 0f;
+            for (int i = 0; i < p.Length; i++)
+            {
+                p[i] = t.TransformPoint(local[i]);
+                min = new Vector2(Mathf.Min(min.x, p[i].x), Mathf.Min(min.y, p[i].y));
+                max = new Vector2(Mathf.Max(max.x, p[i].x), Mathf.Max(max.y, p[i].y));
+            }
+            for (int i = 0; i < p.Length; i++) area += p[i].x * Next(i).y - Next(i).x * p[i].y;
+            if (area < 0f) System.Array.Reverse(p);
+            c = (min + max) * 0.5f;
+            h = (max - min) * 0.5f;
+            r = -1;
+            return area != 0f;
+        }
+
+        internal Vector2 Next(int i) { return p[(i + 1) % p.Length]; }
+
+        /// <summary>The outward normal of the edge from corner i to the next.</summary>
+        internal Vector2 EdgeNormal(int i)
+        {
+            Vector2 e = Next(i) - p[i];
+            return new Vector2(e.y, -e.x).normalized;
+        }
+
+        /// <summary>The signed distance from a point (negative inside) and the nearest point of the shape.</summary>
+        internal float Gap(Vector2 o, out Vector2 near)
+        {
+            near = o;
+            if (Circle)
+            {
+                float dist = (o - c).magnitude;
+                if (dist > 0f) near = c + (o - c) / dist * r;
+                return dist - r;
+            }
+            float inside = float.NegativeInfinity, gap = float.PositiveInfinity;
+            for (int i = 0; i < p.Length; i++) inside = Mathf.Max(inside, Vector2.Dot(o - p[i], EdgeNormal(i)));
+            if (inside < 0f) return inside;
+            for (int i = 0; i < p.Length; i++)
+            {
+                Vector2 e = Next(i) - p[i];
+                Vector2 q = p[i] + e * Mathf.Clamp01(Vector2.Dot(o - p[i], e) / e.sqrMagnitude);
+                if ((o - q).magnitude < gap)
+                {
+                    gap = (o - q).magnitude;
+                    near = q;
+                }
+            }
+            return gap;
+        }
+
+        /// <summary>The interval of the shape along a unit axis.</summary>
+        internal void Project(Vector2 axis, out float lo, out float hi)
+        {
+            if (Circle)
+            {
+                lo = Vector2.Dot(c, axis) - r;
+                hi = lo + 2f * r;
+                return;
+            }
+            lo = float.PositiveInfinity;
+            hi = float.NegativeInfinity;
+            foreach (Vector2 q in p)
+            {
+                lo = Mathf.Min(lo, Vector2.Dot(q, axis));
+                hi = Mathf.Max(hi, Vector2.Dot(q, axis));
+            }
+        }
     }
 
     public class Rigidbody2D : Component
@@ -224,6 +292,8 @@ namespace UnityEngine
         // Every layer but Ignore Raycast (2), the default mask of Unity's queries.
         const int DefaultMask = ~(1 << 2);
         const int Enter = 0, Stay = 1, Exit = 2;
+        // Shapes this close count as touching (Box2D keeps resting bodies within a small slop).
+        const float Skin = 0.01f;
         static readonly string[] phaseNames = { "Enter2D", "Stay2D", "Exit2D" };
 
         // A touching pair, keyed by the two collider ids (lower first); normal is for side a.
@@ -265,11 +335,8 @@ namespace UnityEngine
             List<Collider2D> found = new List<Collider2D>();
             foreach (ColliderShape s in Shapes(false))
             {
-                if (!InMask(s.col, DefaultMask)) continue;
-                bool inside = s.Circle
-                    ? (point - s.c).sqrMagnitude <= s.r * s.r
-                    : Mathf.Abs(point.x - s.c.x) <= s.h.x && Mathf.Abs(point.y - s.c.y) <= s.h.y;
-                if (inside) found.Add(s.col);
+                Vector2 near;
+                if (InMask(s.col, DefaultMask) && s.Gap(point, out near) <= 0f) found.Add(s.col);
             }
             return found.ToArray();
         }
@@ -314,72 +381,61 @@ namespace UnityEngine
             return best;
         }
 
-        // Sweeps a circle of the radius (0 for a ray) from o along the unit direction d against one shape.
+        // Sweeps a circle of the radius (0 for a ray) from o along the unit direction d against one shape:
+        // the shape grown by the radius is the polygon's edges pushed out along their normals and a circle
+        // around each corner.
         static bool CastShape(ColliderShape s, Vector2 o, float radius, Vector2 d, out float t, out Vector2 n, out Vector2 p)
         {
             t = 0f;
             n = -d;
+            Vector2 near;
+            float gap = s.Gap(o, out near);
+            if (gap < radius)
+            {
+                // Starts overlapping: distance 0, normal against the direction.
+                p = gap < 0f ? o : near;
+                return true;
+            }
             p = o;
+            t = float.PositiveInfinity;
             if (s.Circle)
             {
-                Vector2 m = o - s.c;
-                float reach = s.r + radius, c = m.sqrMagnitude - reach * reach;
-                if (c < 0f)
-                {
-                    // Starts overlapping: distance 0, normal against the direction.
-                    if (m.sqrMagnitude > s.r * s.r) p = s.c + m.normalized * s.r;
-                    return true;
-                }
-                float b = Vector2.Dot(m, d), disc = b * b - c;
-                if (b > 0f || disc < 0f) return false;
-                t = Mathf.Max(0f, -b - Mathf.Sqrt(disc));
-                n = (o + d * t - s.c).normalized;
-                if (n.sqrMagnitude == 0f) n = -d;
+                if (SweepCircle(s.c, s.r + radius, o, d, ref t)) n = (o + d * t - s.c).normalized;
                 p = s.c + n * s.r;
-                return true;
+                return !float.IsInfinity(t);
             }
-            Vector2 min = s.Min, max = s.Max;
-            Vector2 grow = new Vector2(radius, radius), lo = min - grow, hi = max + grow;
-            if (o.x > lo.x && o.x < hi.x && o.y > lo.y && o.y < hi.y)
+            for (int i = 0; i < s.p.Length; i++)
             {
-                p = Clamp(o, min, max);
-                return true;
+                Vector2 a = s.p[i], e = s.Next(i) - a, en = s.EdgeNormal(i);
+                float along = Vector2.Dot(d, en);
+                if (along >= 0f) continue;
+                float ti = (radius - Vector2.Dot(o - a, en)) / along;
+                Vector2 q = o + d * ti - en * radius;
+                float u = Vector2.Dot(q - a, e) / e.sqrMagnitude;
+                if (ti < 0f || ti >= t || u < 0f || u > 1f) continue;
+                t = ti;
+                n = en;
+                p = q;
             }
-            float near = float.NegativeInfinity, far = float.PositiveInfinity;
-            int axis = -1;
-            for (int i = 0; i < 2; i++)
+            for (int i = 0; radius > 0f && i < s.p.Length; i++)
             {
-                float oi = i == 0 ? o.x : o.y, di = i == 0 ? d.x : d.y;
-                float loi = i == 0 ? lo.x : lo.y, hii = i == 0 ? hi.x : hi.y;
-                if (di == 0f)
-                {
-                    if (oi < loi || oi > hii) return false;
-                    continue;
-                }
-                float t1 = (loi - oi) / di, t2 = (hii - oi) / di;
-                if (t1 > t2)
-                {
-                    float swap = t1;
-                    t1 = t2;
-                    t2 = swap;
-                }
-                if (t1 > near)
-                {
-                    near = t1;
-                    axis = i;
-                }
-                far = Mathf.Min(far, t2);
+                if (!SweepCircle(s.p[i], radius, o, d, ref t)) continue;
+                n = (o + d * t - s.p[i]).normalized;
+                p = s.p[i];
             }
-            if (axis < 0 || near < 0f || near > far) return false;
-            t = near;
-            n = axis == 0 ? new Vector2(d.x > 0f ? -1f : 1f, 0f) : new Vector2(0f, d.y > 0f ? -1f : 1f);
-            p = Clamp(o + d * t - n * radius, min, max);
-            return true;
+            return !float.IsInfinity(t);
         }
 
-        static Vector2 Clamp(Vector2 v, Vector2 min, Vector2 max)
+        // A point moving from o along d meets the circle (centre, reach) before t: t becomes that distance.
+        static bool SweepCircle(Vector2 centre, float reach, Vector2 o, Vector2 d, ref float t)
         {
-            return new Vector2(Mathf.Clamp(v.x, min.x, max.x), Mathf.Clamp(v.y, min.y, max.y));
+            Vector2 m = o - centre;
+            float b = Vector2.Dot(m, d), disc = b * b - (m.sqrMagnitude - reach * reach);
+            if (b > 0f || disc < 0f) return false;
+            float ti = Mathf.Max(0f, -b - Mathf.Sqrt(disc));
+            if (ti >= t) return false;
+            t = ti;
+            return true;
         }
 
         // ---- the fixed step ----
@@ -400,7 +456,48 @@ namespace UnityEngine
             {
                 if (!body.destroyed && body.gameObject.activeInHierarchy) body.Step(Time.fixedDeltaTime);
             }
+            PushOut();
             UpdateContacts();
+        }
+
+        // The part of the solver the game relies on: an awake non-kinematic body leaves the solid colliders
+        // it overlaps along the contact normal (half each when the other is such a body too) and loses its
+        // velocity into them.
+        static void PushOut()
+        {
+            List<ColliderShape> shapes = Shapes(true);
+            for (int i = 0; i < shapes.Count; i++)
+            {
+                for (int j = 0; j < shapes.Count && shapes[i].Movable; j++)
+                {
+                    ColliderShape a = shapes[i], b = shapes[j];
+                    Vector2 normal, point;
+                    float depth;
+                    if (b.col.isTrigger || ReferenceEquals(a.body, b.body) || !Bounds(a, b, 0f)) continue;
+                    if (!Touch(a, b, out normal, out point, out depth) || depth <= 0f) continue;
+                    if (b.Movable) depth *= 0.5f;
+                    Push(shapes, a.body, normal * depth);
+                    if (b.Movable) Push(shapes, b.body, normal * -depth);
+                }
+            }
+        }
+
+        static void Push(List<ColliderShape> shapes, Rigidbody2D body, Vector2 move)
+        {
+            body.transform.position += (Vector3)move;
+            Vector2 n = move.normalized;
+            float into = Vector2.Dot(body.velocity, n);
+            if (into < 0f) body.velocity -= n * into;
+            for (int k = 0; k < shapes.Count; k++)
+            {
+                ColliderShape s = shapes[k];
+                if (ReferenceEquals(s.body, body) && s.col.GetShape(ref s)) shapes[k] = s;
+            }
+        }
+
+        static bool Bounds(ColliderShape a, ColliderShape b, float skin)
+        {
+            return a.Min.x <= b.Max.x + skin && b.Min.x <= a.Max.x + skin && a.Min.y <= b.Max.y + skin && b.Min.y <= a.Max.y + skin;
         }
 
         static void UpdateContacts()
@@ -414,7 +511,7 @@ namespace UnityEngine
             // Sweep along x, then test the shapes of each candidate pair.
             for (int i = 0; i < shapes.Count; i++)
             {
-                for (int j = i + 1; j < shapes.Count && shapes[j].Min.x <= shapes[i].Max.x; j++)
+                for (int j = i + 1; j < shapes.Count && shapes[j].Min.x <= shapes[i].Max.x + Skin; j++)
                 {
                     ColliderShape a = shapes[i], b = shapes[j];
                     if ((a.body == null && b.body == null) || ReferenceEquals(a.body, b.body)) continue;
@@ -426,7 +523,8 @@ namespace UnityEngine
                         b = shapes[i];
                     }
                     Vector2 normal, point;
-                    if (!Touch(a, b, out normal, out point)) continue;
+                    float depth;
+                    if (!Bounds(a, b, Skin) || !Touch(a, b, out normal, out point, out depth)) continue;
                     long key = Key(a.col, b.col);
                     Contact c = new Contact { a = a.col, b = b.col, bodyA = a.body, bodyB = b.body, normal = normal, point = point };
                     c.trigger = a.col.isTrigger || b.col.isTrigger;
@@ -473,55 +571,50 @@ namespace UnityEngine
             return ((long)a.physicsId << 32) | (uint)b.physicsId;
         }
 
-        // Whether two shapes touch; the normal points from b towards a, the point lies in the overlap.
-        static bool Touch(ColliderShape a, ColliderShape b, out Vector2 normal, out Vector2 point)
+        // Whether two shapes touch (overlap, or lie within Skin); the normal points from b towards a, depth
+        // is how far a must move along it to leave b, the point lies in the overlap of their bounds.
+        static bool Touch(ColliderShape a, ColliderShape b, out Vector2 normal, out Vector2 point, out float depth)
         {
+            point = new Vector2(Mathf.Max(a.Min.x, b.Min.x) + Mathf.Min(a.Max.x, b.Max.x), Mathf.Max(a.Min.y, b.Min.y) + Mathf.Min(a.Max.y, b.Max.y)) * 0.5f;
+            normal = Vector2.up;
+            depth = float.PositiveInfinity;
             if (a.Circle && b.Circle)
             {
                 Vector2 d = a.c - b.c;
                 float dist = d.magnitude;
-                normal = dist > 0f ? d / dist : Vector2.up;
-                point = b.c + normal * (b.r - (a.r + b.r - dist) * 0.5f);
-                return dist <= a.r + b.r;
+                if (dist > 0f) normal = d / dist;
+                depth = a.r + b.r - dist;
+                return depth >= -Skin;
+            }
+            // Separating axes: each polygon's edge normals, and the axis from a polygon's nearest corner to a circle.
+            List<Vector2> axes = new List<Vector2>();
+            foreach (ColliderShape s in new[] { a, b })
+            {
+                for (int i = 0; !s.Circle && i < s.p.Length; i++) axes.Add(s.EdgeNormal(i));
             }
             if (a.Circle || b.Circle)
             {
-                bool hit = BoxCircle(a.Circle ? b : a, a.Circle ? a : b, out normal, out point);
-                if (!a.Circle) normal = -normal;
-                return hit;
+                ColliderShape circle = a.Circle ? a : b, poly = a.Circle ? b : a;
+                Vector2 corner = poly.p.OrderBy(q => (q - circle.c).sqrMagnitude).First();
+                if (corner != circle.c) axes.Add((circle.c - corner).normalized);
             }
-            Vector2 lo = new Vector2(Mathf.Max(a.Min.x, b.Min.x), Mathf.Max(a.Min.y, b.Min.y));
-            Vector2 hi = new Vector2(Mathf.Min(a.Max.x, b.Max.x), Mathf.Min(a.Max.y, b.Max.y));
-            point = (lo + hi) * 0.5f;
-            normal = Vector2.up;
-            if (lo.x > hi.x || lo.y > hi.y) return false;
-            // Push a out along the axis of least penetration.
-            float left = a.Max.x - b.Min.x, right = b.Max.x - a.Min.x;
-            float down = a.Max.y - b.Min.y, up = b.Max.y - a.Min.y;
-            float penX = Mathf.Min(left, right), penY = Mathf.Min(down, up);
-            if (penX < penY) normal = new Vector2(right <= left ? 1f : -1f, 0f);
-            else normal = new Vector2(0f, up <= down ? 1f : -1f);
-            return true;
-        }
-
-        // Box against circle; the normal points from the box towards the circle.
-        static bool BoxCircle(ColliderShape box, ColliderShape circle, out Vector2 normal, out Vector2 point)
-        {
-            Vector2 min = box.Min, max = box.Max;
-            point = Clamp(circle.c, min, max);
-            Vector2 d = circle.c - point;
-            float dist = d.magnitude;
-            if (dist > 0f)
+            foreach (Vector2 axis in axes)
             {
-                normal = d / dist;
-                return dist <= circle.r;
+                float loA, hiA, loB, hiB;
+                a.Project(axis, out loA, out hiA);
+                b.Project(axis, out loB, out hiB);
+                if (hiB - loA < depth)
+                {
+                    depth = hiB - loA;
+                    normal = axis;
+                }
+                if (hiA - loB < depth)
+                {
+                    depth = hiA - loB;
+                    normal = -axis;
+                }
             }
-            // The centre is inside the box: out through the nearest side.
-            float left = circle.c.x - min.x, right = max.x - circle.c.x;
-            float down = circle.c.y - min.y, up = max.y - circle.c.y;
-            float least = Mathf.Min(Mathf.Min(left, right), Mathf.Min(down, up));
-            normal = least == up ? Vector2.up : least == down ? Vector2.down : least == right ? Vector2.right : Vector2.left;
-            return true;
+            return depth >= -Skin;
         }
 
         // Sends one side its message: to its collider's object and to its body's object if different.
