@@ -21,12 +21,13 @@ static class Program
         {
             if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
             else if (args[i] == "--platform" && i + 1 < args.Length) Application.platform = ParsePlatform(args[++i]);
+            else if (args[i] == "--overlay" && i + 1 < args.Length) Loader.Overlay = Path.GetFullPath(args[++i]);
             else scene = args[i];
         }
         Console.OutputEncoding = Encoding.UTF8;
         Loader.Root = FindAssets();
         if (prefs != null) PlayerPrefs.Load(prefs);
-        AudioSource.Started += (source, clip) => Console.WriteLine("sound " + clip.name + (source.mute ? " (muted)" : ""));
+        AudioSource.Started += (source, clip) => Console.WriteLine("sound " + clip.name + (source.mute ? " (muted)" : source.volume == 0 ? " (volume 0)" : ""));
         Application.URLOpened += url => Console.WriteLine("url " + url);
         TwitterUtility.Tweeted += message => Console.WriteLine("tweet " + message.Replace("\n", " / "));
         PopupUtility.Opened += texts => Console.WriteLine("popup " + string.Join(" | ", texts));

@@ -40,6 +40,7 @@ namespace UnityEngine
             Resources.Clear();
             Application.Reset();
             Physics2D.Reset();
+            Random.InitState(0);
         }
 
         /// <summary>Runs one frame: Start, fixed steps with physics, Update, LateUpdate, Destroy.</summary>

@@ -68,5 +68,19 @@ namespace ellerix.Tests
             Engine.RunFrame();
             Assert.EndsWith("taken", EventSystem.lastResult);
         }
+
+        /// <summary>Clicks the title's i-th stage button and runs until the tap-to-start prompt (through any opening).</summary>
+        public static void StartStage(int button = 0)
+        {
+            Click("Game/GameScene(Clone)/TitleUI(Clone)/StageSelect/ScrollRect/Content/StageButton(Clone)[" + button + "]");
+            Until(() => Scene.State == GameScene.StateType.TapToStart);
+        }
+
+        /// <summary>Taps to start and runs the current stage until its result shows.</summary>
+        public static void PlayToResult()
+        {
+            Click("Game/GameScene(Clone)/GameUI(Clone)/TapToStart");
+            Until(() => Scene.State == GameScene.StateType.Result);
+        }
     }
 }
