@@ -30,7 +30,7 @@ static class Program
         AudioSource.Started += (source, clip) => Console.WriteLine("sound " + clip.name + (source.mute ? " (muted)" : source.volume == 0 ? " (volume 0)" : ""));
         Application.URLOpened += url => Console.WriteLine("url " + url);
         TwitterUtility.Tweeted += message => Console.WriteLine("tweet " + message.Replace("\n", " / "));
-        PopupUtility.Opened += texts => Console.WriteLine("popup " + string.Join(" | ", texts));
+        PopupUtility.Opened += texts => Console.WriteLine("popup " + string.Join(" | ", texts).Replace("\n", " / "));
         Engine.ErrorLogged += text => Console.WriteLine("error " + text);
         Application.LoadLevel(scene);
 
