@@ -94,7 +94,7 @@ namespace ellerix
 					transform.position = m_CreatePos;
 
 					//射線を消す
-					Transform tra = transform.parent.Find("WindRect");
+					Transform tra = transform.parent.Find("WindRect(Clone)");
 
 					if(tra)
 					{

@@ -13,7 +13,7 @@ namespace UnityEngine
         static List<Component> live = new List<Component>();
         static List<GameObject> objects = new List<GameObject>();
         static List<Object> pendingDestroy = new List<Object>();
-        static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static Dictionary<string, Type> types = new Dictionary<string, Type>();
         static double fixedAccumulator;
         static bool inFrame;
@@ -90,7 +90,7 @@ namespace UnityEngine
         {
             for (int pass = 0; pass < 8; pass++)
             {
-                List<Component> pending = Active().Where(c => !c.started && c.awoken && c.IsEnabled).ToList();
+                List<Component> pending = live.Where(c => !c.started && c.awoken && !c.destroyed && c.IsEnabled && c.owner.activeInHierarchy).ToList();
                 if (pending.Count == 0) return;
                 foreach (Component c in pending)
                 {
@@ -103,8 +103,9 @@ namespace UnityEngine
 
         static void Dispatch(string message)
         {
-            foreach (Component c in Active().ToList())
+            foreach (Component c in live.ToArray())
             {
+                if (FindMethod(c.GetType(), message, 0) == null) continue;
                 if (c.started && !c.destroyed && c.IsEnabled && c.owner.activeInHierarchy) Call(c, message);
             }
         }
@@ -133,7 +134,7 @@ namespace UnityEngine
 
         static MethodInfo FindMethod(Type type, string name, int argCount)
         {
-            string key = type.FullName + ":" + name + ":" + argCount;
+            var key = (type, name, argCount);
             MethodInfo found;
             if (methods.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(Component); t = t.BaseType)
@@ -258,7 +259,7 @@ namespace UnityEngine
             {
                 return objects.ToList().Where(g => !g.destroyed && g.activeInHierarchy).Cast<Object>();
             }
-            return Active().Where(c => type.IsInstanceOfType(c)).Cast<Object>();
+            return live.Where(c => type.IsInstanceOfType(c)).ToList().Where(c => !c.destroyed && c.owner.activeInHierarchy).Cast<Object>();
         }
 
         /// <summary>The scene's root objects, in the order they entered it.</summary>

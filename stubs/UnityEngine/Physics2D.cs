@@ -316,7 +316,7 @@ namespace UnityEngine
             return Cast(origin, 0f, direction, distance, layerMask);
         }
 
-        /// <summary>The nearest collider met by a circle moved along the direction (boxes grown by the radius).</summary>
+        /// <summary>The nearest collider met by a circle moved along the direction (shapes grown by the radius, round at the corners).</summary>
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
         {
             return Cast(origin, Mathf.Max(0f, radius), direction, distance, layerMask);
@@ -333,26 +333,21 @@ namespace UnityEngine
         public static Collider2D[] OverlapPointAll(Vector2 point)
         {
             List<Collider2D> found = new List<Collider2D>();
-            foreach (ColliderShape s in Shapes(false))
+            foreach (ColliderShape s in Shapes(false, DefaultMask))
             {
                 Vector2 near;
-                if (InMask(s.col, DefaultMask) && s.Gap(point, out near) <= 0f) found.Add(s.col);
+                if (s.Gap(point, out near) <= 0f) found.Add(s.col);
             }
             return found.ToArray();
         }
 
-        static bool InMask(Collider2D col, int layerMask)
-        {
-            return (layerMask & (1 << col.gameObject.layer)) != 0;
-        }
-
-        // The enabled colliders on active objects in the scene, with their world shapes.
-        static List<ColliderShape> Shapes(bool withBodies)
+        // The enabled colliders on active objects in the scene and the mask, with their world shapes.
+        static List<ColliderShape> Shapes(bool withBodies, int layerMask = ~0)
         {
             List<ColliderShape> list = new List<ColliderShape>();
             foreach (Collider2D col in Engine.FindAll(typeof(Collider2D)))
             {
-                if (!col.enabled) continue;
+                if (!col.enabled || (layerMask & (1 << col.gameObject.layer)) == 0) continue;
                 ColliderShape s = new ColliderShape();
                 s.col = col;
                 if (!col.GetShape(ref s)) continue;
@@ -368,9 +363,8 @@ namespace UnityEngine
             if (direction.sqrMagnitude == 0f || distance < 0f) return best;
             Vector2 d = direction.normalized;
             float bestT = float.PositiveInfinity;
-            foreach (ColliderShape s in Shapes(false))
+            foreach (ColliderShape s in Shapes(false, layerMask))
             {
-                if (!InMask(s.col, layerMask)) continue;
                 float t;
                 Vector2 n, p;
                 if (!CastShape(s, origin, radius, d, out t, out n, out p) || t > distance || t >= bestT) continue;
@@ -446,7 +440,7 @@ namespace UnityEngine
             contacts.Clear();
         }
 
-        /// <summary>One fixed step: moves the bodies, then sends the trigger and collision messages.</summary>
+        /// <summary>One fixed step: moves the bodies, pushes them out of solid colliders, then sends the trigger and collision messages.</summary>
         internal static void Simulate()
         {
             // Engine.Reset restarts the fixed clock; the old scene's contacts must not send exits.
@@ -456,16 +450,16 @@ namespace UnityEngine
             {
                 if (!body.destroyed && body.gameObject.activeInHierarchy) body.Step(Time.fixedDeltaTime);
             }
-            PushOut();
-            UpdateContacts();
+            List<ColliderShape> shapes = Shapes(true);
+            PushOut(shapes);
+            UpdateContacts(shapes);
         }
 
         // The part of the solver the game relies on: an awake non-kinematic body leaves the solid colliders
         // it overlaps along the contact normal (half each when the other is such a body too) and loses its
         // velocity into them.
-        static void PushOut()
+        static void PushOut(List<ColliderShape> shapes)
         {
-            List<ColliderShape> shapes = Shapes(true);
             for (int i = 0; i < shapes.Count; i++)
             {
                 for (int j = 0; j < shapes.Count && shapes[i].Movable; j++)
@@ -500,9 +494,9 @@ namespace UnityEngine
             return a.Min.x <= b.Max.x + skin && b.Min.x <= a.Max.x + skin && a.Min.y <= b.Max.y + skin && b.Min.y <= a.Max.y + skin;
         }
 
-        static void UpdateContacts()
+        static void UpdateContacts(List<ColliderShape> all)
         {
-            List<ColliderShape> shapes = Shapes(true).OrderBy(s => s.c.x - s.h.x).ToList();
+            List<ColliderShape> shapes = all.OrderBy(s => s.c.x - s.h.x).ToList();
             Dictionary<Collider2D, ColliderShape> live = new Dictionary<Collider2D, ColliderShape>();
             foreach (ColliderShape s in shapes) live[s.col] = s;
             Dictionary<long, Contact> next = new Dictionary<long, Contact>();
