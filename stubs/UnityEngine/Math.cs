@@ -357,14 +357,9 @@ namespace UnityEngine
         {
         }
 
-        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -372,7 +367,6 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
-        public static Color operator *(Color c, float d) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
 
         public static bool operator ==(Color x, Color y)
         {
@@ -422,10 +416,6 @@ namespace UnityEngine
         public float xMax { get { return m_X + m_Width; } }
         public float yMax { get { return m_Y + m_Height; } }
 
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
     }
 
     public static class Mathf
@@ -437,27 +427,14 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
 
         public static float Abs(float f) { return System.Math.Abs(f); }
-        public static int Abs(int value) { return System.Math.Abs(value); }
         public static float Sin(float f) { return (float)System.Math.Sin(f); }
         public static float Cos(float f) { return (float)System.Math.Cos(f); }
-        public static float Tan(float f) { return (float)System.Math.Tan(f); }
-        public static float Atan2(float y, float x) { return (float)System.Math.Atan2(y, x); }
         public static float Sqrt(float f) { return (float)System.Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)System.Math.Pow(f, p); }
         public static float Log(float f) { return (float)System.Math.Log(f); }
-        public static float Log(float f, float p) { return (float)System.Math.Log(f, p); }
-        public static float Exp(float power) { return (float)System.Math.Exp(power); }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
-        public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Floor(float f) { return (float)System.Math.Floor(f); }
-        public static float Ceil(float f) { return (float)System.Math.Ceiling(f); }
-        public static float Round(float f) { return (float)System.Math.Round(f); }
-        public static int FloorToInt(float f) { return (int)System.Math.Floor(f); }
-        public static int CeilToInt(float f) { return (int)System.Math.Ceiling(f); }
-        public static int RoundToInt(float f) { return (int)System.Math.Round(f); }
-        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
         public static float Clamp(float value, float min, float max)
         {
@@ -500,14 +477,6 @@ namespace UnityEngine
             return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
         }
 
-        public static float MoveTowards(float current, float target, float maxDelta)
-        {
-            if (Abs(target - current) <= maxDelta)
-            {
-                return target;
-            }
-            return current + Sign(target - current) * maxDelta;
-        }
     }
 
     // Fixed seed so that runs repeat exactly.
@@ -520,7 +489,6 @@ namespace UnityEngine
             s_Rng = new System.Random(seed);
         }
 
-        public static float value { get { return (float)s_Rng.NextDouble(); } }
 
         public static float Range(float min, float max)
         {

@@ -540,7 +540,8 @@ namespace UnityEngine
                 }
             }
 
-            // Pairs no longer touching, or with a side disabled, inactive or destroyed, exit.
+            // Pairs no longer touching exit; a pair with a side disabled, inactive or destroyed is dropped
+            // without a message, as Unity 4 does.
             foreach (KeyValuePair<long, Contact> pair in contacts)
             {
                 if (next.ContainsKey(pair.Key)) continue;
@@ -549,7 +550,7 @@ namespace UnityEngine
                 bool both = live.TryGetValue(old.a, out a) && live.TryGetValue(old.b, out b)
                     && !a.Awake && !b.Awake && old.trigger == (old.a.isTrigger || old.b.isTrigger);
                 if (both) next[pair.Key] = old;
-                else events.Add(new KeyValuePair<Contact, int>(old, Exit));
+                else if (live.ContainsKey(old.a) && live.ContainsKey(old.b)) events.Add(new KeyValuePair<Contact, int>(old, Exit));
             }
             contacts = next;
 
