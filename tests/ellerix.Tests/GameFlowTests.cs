@@ -32,14 +32,7 @@ namespace ellerix.Tests
         /// <summary>Flicks the title down once per world up to the given one, each time waiting for the scroll.</summary>
         static void FlickToWorld(int world)
         {
-            for (int i = WorldManager.Instance.WorldCounter; i < world; i++)
-            {
-                Input.SetMouse(new Vector2(480, 400), true);
-                Engine.RunFrame();
-                Input.SetMouse(new Vector2(480, 200), false);
-                Engine.RunFrame();
-                Play.Until(() => !Game.Instance.ScrollCam.IsScrolling);
-            }
+            for (int i = WorldManager.Instance.WorldCounter; i < world; i++) Play.Flick(true);
             Assert.Equal(world, WorldManager.Instance.WorldCounter);
         }
 

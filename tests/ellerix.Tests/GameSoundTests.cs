@@ -42,11 +42,7 @@ namespace ellerix.Tests
             });
             AudioSource world1 = Source("BGM/m01_stage-site_silhouette_intro_loop_sus");
             AudioSource world2 = Source("BGM/m02_stage-jungle_silhouette_intro_loop_sus");
-            Input.SetMouse(new Vector2(480, 400), true); // flick down: the next world
-            Engine.RunFrame();
-            Input.SetMouse(new Vector2(480, 200), false);
-            Engine.RunFrames(2); // the title reads the flick a frame later
-            Play.Until(() => !Game.Instance.ScrollCam.IsScrolling);
+            Play.Flick(true);
             Play.Click(G + "TitleUI(Clone)/StageSelect/ScrollRect/Content/StageButton(Clone)[0]");
             Until(GameScene.StateType.TapToStart);
             Assert.True(world2.isPlaying);

@@ -20,14 +20,7 @@ namespace ellerix.Tests
                 PlayerPrefs.SetInt("ellerix_op", 1);
                 PlayerPrefs.SetInt("ellerix_unlock_world", 4);
             }, overlay);
-            while (WorldManager.Instance.WorldCounter < 3)
-            {
-                Input.SetMouse(new Vector2(480, 400), true);
-                Engine.RunFrame();
-                Input.SetMouse(new Vector2(480, 200), false);
-                Engine.RunFrame();
-                Play.Until(() => !Game.Instance.ScrollCam.IsScrolling);
-            }
+            while (WorldManager.Instance.WorldCounter < 3) Play.Flick(true);
             Play.StartStage();
             TapToStart();
             return Play.Scene.GamePlayer;

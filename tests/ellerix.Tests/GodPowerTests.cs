@@ -23,14 +23,7 @@ namespace ellerix.Tests
                 PlayerPrefs.SetInt("ellerix_op", 1);
                 PlayerPrefs.SetInt("ellerix_unlock_world", 4);
             }, overlay);
-            for (int i = 1; i < world; i++)
-            {
-                Input.SetMouse(new Vector2(480, 400), true);
-                Engine.RunFrame();
-                Input.SetMouse(new Vector2(480, 200), false);
-                Engine.RunFrames(2);
-                Play.Until(() => !Game.Instance.ScrollCam.IsScrolling);
-            }
+            for (int i = 1; i < world; i++) Play.Flick(true);
             Play.StartStage();
             Play.Click(G + "GameUI(Clone)/TapToStart");
             Play.Until(() => Play.Scene.State == GameScene.StateType.PlayStage);

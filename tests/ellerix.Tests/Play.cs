@@ -69,6 +69,16 @@ namespace ellerix.Tests
             Assert.EndsWith("taken", EventSystem.lastResult);
         }
 
+        /// <summary>A flick on the title: down goes to the next world, up to the one before.</summary>
+        public static void Flick(bool down)
+        {
+            Input.SetMouse(new Vector2(480, down ? 400 : 200), true);
+            Engine.RunFrame();
+            Input.SetMouse(new Vector2(480, down ? 200 : 400), false);
+            Engine.RunFrames(2); // the title reads the flick a frame later
+            Until(() => !Game.Instance.ScrollCam.IsScrolling);
+        }
+
         /// <summary>Clicks the title's i-th stage button and runs until the tap-to-start prompt (through any opening).</summary>
         public static void StartStage(int button = 0)
         {

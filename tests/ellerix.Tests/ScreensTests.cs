@@ -36,16 +36,6 @@ namespace ellerix.Tests
             Play.Until(() => Play.Scene.State == GameScene.StateType.Title);
         }
 
-        /// <summary>A flick on the title: down goes to the next world, up to the one before.</summary>
-        static void Flick(bool down)
-        {
-            Input.SetMouse(new Vector2(480, down ? 400 : 200), true);
-            Engine.RunFrame();
-            Input.SetMouse(new Vector2(480, down ? 200 : 400), false);
-            Engine.RunFrames(2); // the title reads the flick a frame later
-            Play.Until(() => !Game.Instance.ScrollCam.IsScrolling);
-        }
-
         // ---- the jobs ----
 
         [Fact]
@@ -138,13 +128,13 @@ namespace ellerix.Tests
         {
             Play.Boot(() => PlayerPrefs.SetInt("ellerix_unlock_world", 2));
 
-            Flick(true);
+            Play.Flick(true);
             OpenFromTitle("RankingButton", GameScene.StateType.Ranking);
             Assert.Equal("Jungle I", Label(Ranking + "WorldLabel/Text"));
             Assert.False(Active(Ranking + "Next"));
             Close(Ranking + "CloseButton");
 
-            Flick(false);
+            Play.Flick(false);
             OpenFromTitle("RankingButton", GameScene.StateType.Ranking);
             Assert.Equal("Ruins I", Label(Ranking + "WorldLabel/Text"));
             Play.Click(Ranking + "Next");
