@@ -22,8 +22,6 @@ namespace UnityEngine
         public static List<string> Errors = new List<string>();
         public static event Action<string> ErrorLogged;
 
-        public static int FrameCount { get; private set; }
-
         /// <summary>Clears the scene, the clock, the input, the prefs and the loaded assets.</summary>
         public static void Reset()
         {
@@ -33,7 +31,6 @@ namespace UnityEngine
             pendingDestroy.Clear();
             Errors.Clear();
             fixedAccumulator = 0;
-            FrameCount = 0;
             Time.Reset();
             Input.Reset();
             PlayerPrefs.DeleteAll();
@@ -47,7 +44,6 @@ namespace UnityEngine
         public static void RunFrame()
         {
             inFrame = true;
-            FrameCount++;
             Time.deltaTime = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
             Time.frameTime += Time.deltaTime;
             StartPending();

@@ -126,10 +126,7 @@ namespace UnityEngine
             set { owner.name = value; }
         }
 
-        public string tag { get { return owner.tag; } }
-
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
@@ -159,8 +156,6 @@ namespace UnityEngine
                 Engine.EnabledChanged(this);
             }
         }
-
-        public bool isActiveAndEnabled { get { return isEnabled && owner.activeInHierarchy; } }
 
         internal override bool IsEnabled { get { return isEnabled; } }
     }
