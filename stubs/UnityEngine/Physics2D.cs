@@ -180,7 +180,6 @@ namespace UnityEngine
         public float angularVelocity;
         public bool isKinematic;
         public float gravityScale = 1f;
-        public float mass = 1f;
 
         [System.NonSerialized] internal bool sleeping;
         [System.NonSerialized] bool hasMove, hasTurn;
@@ -262,7 +261,6 @@ namespace UnityEngine
         /// <summary>From the other collider towards the receiver (a body on a floor gets (0, 1)).</summary>
         public Vector2 normal { get; internal set; }
         public Collider2D collider { get; internal set; }       // the other one
-        public Collider2D otherCollider { get; internal set; }  // the receiver's own
     }
 
     public struct RaycastHit2D
@@ -270,7 +268,6 @@ namespace UnityEngine
         public Vector2 point;
         public Vector2 normal;
         public float distance;
-        public float fraction;
         public Collider2D collider;
 
         public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
@@ -369,8 +366,7 @@ namespace UnityEngine
                 Vector2 n, p;
                 if (!CastShape(s, origin, radius, d, out t, out n, out p) || t > distance || t >= bestT) continue;
                 bestT = t;
-                float fraction = float.IsInfinity(distance) || distance == 0f ? 0f : t / distance;
-                best = new RaycastHit2D { collider = s.col, point = p, normal = n, distance = t, fraction = fraction };
+                best = new RaycastHit2D { collider = s.col, point = p, normal = n, distance = t };
             }
             return best;
         }
@@ -624,7 +620,7 @@ namespace UnityEngine
             {
                 ContactPoint2D contact = new ContactPoint2D
                 {
-                    point = c.point, normal = sideA ? c.normal : Vector2.zero - c.normal, collider = other, otherCollider = self
+                    point = c.point, normal = sideA ? c.normal : Vector2.zero - c.normal, collider = other
                 };
                 arg = new Collision2D
                 {

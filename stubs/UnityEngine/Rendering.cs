@@ -96,7 +96,6 @@ namespace UnityEngine
         public string currentState { get { return state; } }
 
         /// <summary>The time in the current state, in seconds scaled by speed.</summary>
-        public float currentStateTime { get { return stateTime; } }
 
         public void Play(string stateName)
         {

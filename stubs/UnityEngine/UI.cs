@@ -38,16 +38,6 @@ namespace UnityEngine.Events
             Listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
-        }
-
         /// <summary>Calls the persistent calls, then the runtime listeners.</summary>
         public void Invoke()
         {
@@ -109,9 +99,7 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor;
-        public Color highlightedColor;
         public Color pressedColor;
-        public Color disabledColor;
     }
 
     public class Selectable : Behaviour
@@ -121,9 +109,7 @@ namespace UnityEngine.UI
         public ColorBlock colors = new ColorBlock
         {
             normalColor = Color.white,
-            highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
             pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
-            disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5f),
         };
     }
 
