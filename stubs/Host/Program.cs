@@ -4,7 +4,6 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -25,7 +24,7 @@ static class Program
             else scene = args[i];
         }
         Console.OutputEncoding = Encoding.UTF8;
-        Loader.Root = FindAssets();
+        Loader.Root = Loader.FindRoot();
         if (prefs != null) PlayerPrefs.Load(prefs);
         AudioSource.Started += (source, clip) => Console.WriteLine("sound " + clip.name + (source.mute ? " (muted)" : source.volume == 0 ? " (volume 0)" : ""));
         Application.URLOpened += url => Console.WriteLine("url " + url);
@@ -112,19 +111,6 @@ static class Program
     static RuntimePlatform ParsePlatform(string name)
     {
         return name == "ios" ? RuntimePlatform.IPhonePlayer : name == "android" ? RuntimePlatform.Android : RuntimePlatform.LinuxPlayer;
-    }
-
-    static string FindAssets()
-    {
-        foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-        {
-            for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
-            {
-                string assets = Path.Combine(d.FullName, "src", "Assets");
-                if (Directory.Exists(assets)) return assets;
-            }
-        }
-        throw new DirectoryNotFoundException("src/Assets not found above " + Directory.GetCurrentDirectory());
     }
 
     static string PathOf(Transform t)

@@ -37,6 +37,20 @@ namespace UnityEngine
         /// <summary>A folder laid like Root whose files take the place of Root's (a test's own stages).</summary>
         public static string Overlay;
 
+        /// <summary>The project's src/Assets, above the working folder or the program's (for the host and the tests).</summary>
+        public static string FindRoot()
+        {
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            {
+                for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+                {
+                    string assets = Path.Combine(d.FullName, "src", "Assets");
+                    if (Directory.Exists(assets)) return assets;
+                }
+            }
+            throw new DirectoryNotFoundException("src/Assets not found above " + Directory.GetCurrentDirectory());
+        }
+
         static readonly HashSet<string> loading = new HashSet<string>();
         static readonly JsonDocumentOptions options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
 

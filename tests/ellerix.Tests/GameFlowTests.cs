@@ -217,9 +217,7 @@ namespace ellerix.Tests
             Play.Click(Result + "HeavenButton");
             Play.Until(() => Scene.State == GameScene.StateType.Ending);
             int frames = 0;
-            Input.SetMouse(new Vector2(480, 320), true);
-            Engine.RunFrame();
-            Input.SetMouse(new Vector2(480, 320), false);
+            Play.Tap();
             Play.Until(() => { frames++; return Scene.State != GameScene.StateType.Ending; });
             Assert.InRange(frames, 120, 200);
             Play.Until(() => Scene.State == GameScene.StateType.Title);
@@ -241,10 +239,7 @@ namespace ellerix.Tests
             Play.PlayToResult();
             Play.Click(Result + "HeavenButton");
             Play.Until(() => Scene.State == GameScene.StateType.Ending);
-            Input.SetMouse(new Vector2(480, 320), true);
-            Engine.RunFrame();
-            Input.SetMouse(new Vector2(480, 320), false);
-            Engine.RunFrame();
+            Play.Tap();
             Assert.Equal(GameScene.StateType.FadeIn, Scene.State);
             Play.Until(() => Scene.State == GameScene.StateType.Title);
             Assert.Empty(Engine.Errors);

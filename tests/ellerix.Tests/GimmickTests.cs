@@ -12,20 +12,6 @@ namespace ellerix.Tests
     {
         const string G = "Game/GameScene(Clone)/";
 
-        /// <summary>Boots with every world open, flicks to world 4, starts its first stage and taps to start.</summary>
-        static Player Start(string overlay)
-        {
-            Play.Boot(() =>
-            {
-                PlayerPrefs.SetInt("ellerix_op", 1);
-                PlayerPrefs.SetInt("ellerix_unlock_world", 4);
-            }, overlay);
-            while (WorldManager.Instance.WorldCounter < 3) Play.Flick(true);
-            Play.StartStage();
-            TapToStart();
-            return Play.Scene.GamePlayer;
-        }
-
         static void TapToStart()
         {
             Play.Until(() => Play.Scene.State == GameScene.StateType.TapToStart);
@@ -36,10 +22,7 @@ namespace ellerix.Tests
         static void Cast(string element, float x)
         {
             Play.Click(G + "GameUI(Clone)/GodPower/" + element);
-            Input.SetTouch(TouchPhase.Began, new Vector2(x + 128, 300));
-            Engine.RunFrame();
-            Input.SetTouch(TouchPhase.Ended, new Vector2(x + 128, 300));
-            Engine.RunFrame();
+            Play.Cast(x);
         }
 
         /// <summary>A position on the stage being played, in its local coordinates.</summary>
@@ -63,7 +46,7 @@ namespace ellerix.Tests
         [Fact]
         public void TheCharacterDiesOnTouchingSpikes()
         {
-            Player player = Start("Toge");
+            Player player = Play.StartWorld(4, "Toge");
             Play.Until(() => player.IsDead());
             Assert.InRange(Local(player).x, 352 - 32 - 24 - 4, 352 - 32);
             Assert.Empty(Engine.Errors);
@@ -72,7 +55,7 @@ namespace ellerix.Tests
         [Fact]
         public void FireKillsOnTouchWindAndThunderFlareItAndWaterPutsItOutUntilTheRespawn()
         {
-            Player player = Start("Fire");
+            Player player = Play.StartWorld(4, "Fire");
             ParticleSystem flame = Find<FireGimmick>().GetComponentInChildren<ParticleSystem>();
             Play.Until(() => player.IsDead());
             Assert.InRange(Local(player).x, 672 - 32 - 24 - 4, 672 - 32);
@@ -98,7 +81,7 @@ namespace ellerix.Tests
         [Fact]
         public void WaterGrowsTheSeedIntoAVineTheCharacterClimbsThunderShrinksItAndARollingRockTopplesIt()
         {
-            Player player = Start("Ivy");
+            Player player = Play.StartWorld(4, "Ivy");
             Play.Until(() => Local(player).x > 350);
             Cast("Water", 416);
             IvyGimmick ivy = null;
@@ -123,7 +106,7 @@ namespace ellerix.Tests
         [Fact]
         public void TheCannonDrawsInAnEnemyAndTheCharacterSwingsAndFiresThem()
         {
-            Player player = Start("Cannon");
+            Player player = Play.StartWorld(4, "Cannon");
             CannonGimmick cannon = Find<CannonGimmick>();
             Enemy enemy = Find<Enemy>();
             Play.Until(() => cannon.GimmickPhase == CannonGimmick.Phase.Vacuum);
@@ -148,7 +131,7 @@ namespace ellerix.Tests
         [Fact]
         public void ARockInTheCannonsMouthBlocksTheShotAndTheCannonSwingsAgain()
         {
-            Player player = Start("CannonBlocked");
+            Player player = Play.StartWorld(4, "CannonBlocked");
             Cast("Earth", 672);
             CannonGimmick cannon = Find<CannonGimmick>();
             Play.Until(() => cannon.GimmickPhase == CannonGimmick.Phase.Launch);
@@ -162,7 +145,7 @@ namespace ellerix.Tests
         [Fact]
         public void SwitchesTurnTheBridgeAndMoveTheBlockToTheirTargetAndBack()
         {
-            Player player = Start("Switch");
+            Player player = Play.StartWorld(4, "Switch");
             SwitchGimmick[] switches = Object.FindObjectsOfType<SwitchGimmick>();
             SwitchGimmick toggle = Local(switches[0]).x < 200 ? switches[0] : switches[1];
             SwitchGimmick normal = toggle == switches[0] ? switches[1] : switches[0];
@@ -186,7 +169,7 @@ namespace ellerix.Tests
         [Fact]
         public void ARockOnANormalSwitchHoldsItWhileItStays()
         {
-            Player player = Start("Switch");
+            Player player = Play.StartWorld(4, "Switch");
             Cast("Earth", 288);
             SwitchGimmick[] switches = Object.FindObjectsOfType<SwitchGimmick>();
             SwitchGimmick normal = Local(switches[0]).x < 200 ? switches[1] : switches[0];
@@ -200,7 +183,7 @@ namespace ellerix.Tests
         [Fact]
         public void TheHeavierPlateGoesDownAndTheOtherUp()
         {
-            Player player = Start("Balance");
+            Player player = Play.StartWorld(4, "Balance");
             Transform plateA = Find<BalanceSetGimmick>().transform.Find("PlateA");
             Transform plateB = Find<BalanceSetGimmick>().transform.Find("PlateB");
             Play.Until(() => Near(Local(plateA).y, 32 - 64) && Near(Local(plateB).y, 352 + 64));
@@ -214,7 +197,7 @@ namespace ellerix.Tests
         [Fact]
         public void TheEnemyWalksIsStunnedByThunderCarriedByWindAndKillsTheCharacterOnTouch()
         {
-            Player player = Start("Enemy");
+            Player player = Play.StartWorld(4, "Enemy");
             Enemy enemy = Find<Enemy>();
             Engine.RunFrames(30);
             Assert.InRange(Local(enemy).x, 608 - 48, 608 - 40);

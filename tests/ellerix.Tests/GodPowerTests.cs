@@ -15,35 +15,6 @@ namespace ellerix.Tests
         const string G = "Game/GameScene(Clone)/";
         const string Power = G + "GodPower(Clone)/";
 
-        /// <summary>Boots with every world open, picks world n with flicks on the title and taps to start its first stage.</summary>
-        static Player Start(int world, string overlay = null)
-        {
-            Play.Boot(() =>
-            {
-                PlayerPrefs.SetInt("ellerix_op", 1);
-                PlayerPrefs.SetInt("ellerix_unlock_world", 4);
-            }, overlay);
-            for (int i = 1; i < world; i++) Play.Flick(true);
-            Play.StartStage();
-            Play.Click(G + "GameUI(Clone)/TapToStart");
-            Play.Until(() => Play.Scene.State == GameScene.StateType.PlayStage);
-            return Object.FindObjectOfType<Player>();
-        }
-
-        /// <summary>Touches the game area at a stage's local x and lifts the finger a frame later.</summary>
-        static void Cast(float x)
-        {
-            Touch(x);
-            Input.SetTouch(TouchPhase.Ended, new Vector2(x + 128, 300));
-            Engine.RunFrame();
-        }
-
-        static void Touch(float x)
-        {
-            Input.SetTouch(TouchPhase.Began, new Vector2(x + 128, 300));
-            Engine.RunFrame();
-        }
-
         /// <summary>The stage's local point of a world position (the stage the camera shows).</summary>
         static Vector2 Local(Vector3 world)
         {
@@ -58,14 +29,14 @@ namespace ellerix.Tests
         [Fact]
         public void AButtonSelectsAnOpenElementAndATouchShowsTheGridGuideWhoseLiftCastsOncePerCoolTime()
         {
-            Start(1);
+            Play.StartWorld(1);
             EventSystem.Click(Play.Find(G + "GameUI(Clone)/GodPower/Wind"));
             Engine.RunFrame();
             Assert.Equal("click Wind: dropped, no enabled Button", EventSystem.lastResult);
             Assert.Equal(GodPowerManager.ElementType.Earth, GodPowerManager.Instance.Type);
             Assert.Equal(Color.gray, Play.Find(G + "GameUI(Clone)/GodPower/Earth").GetComponent<Image>().color);
 
-            Touch(650);
+            Play.Touch(650);
             Assert.Equal(new Vector2(672, 560), At(Power + "CreatePoint"));
             Assert.Equal(new Vector2(672, 64), At(Power + "PowerPoint"));
             Input.SetTouch(TouchPhase.Ended, new Vector2(778, 300));
@@ -75,14 +46,14 @@ namespace ellerix.Tests
 
             // Within the cool time a touch shows no guide and its lift leaves the falling rock alone.
             Engine.RunFrames(30);
-            Touch(300);
+            Play.Touch(300);
             Assert.False(Play.Find(Power + "CreatePoint").activeSelf);
             Input.SetTouch(TouchPhase.Ended, new Vector2(428, 300));
             Engine.RunFrame();
             Assert.Equal(672, Local(rock.position).x);
 
             Engine.RunFrames(30);
-            Cast(300);
+            Play.Cast(300);
             Assert.Equal(new Vector2(288, 560), Local(rock.position));
             Assert.Empty(Engine.Errors);
         }
@@ -90,8 +61,8 @@ namespace ellerix.Tests
         [Fact]
         public void EarthRockFallsOnASlopeRollsDownAndStopsAtTheWall()
         {
-            Start(1, "EarthSlope");
-            Cast(288);
+            Play.StartWorld(1, "EarthSlope");
+            Play.Cast(288);
             RockGimmick rock = Play.Find(Power + "Earth").GetComponent<RockGimmick>();
             Play.Until(() => rock.State == RockGimmick.StoneState.RollRight);
             Assert.InRange(Local(rock.transform.position).y, 96, 160);
@@ -107,9 +78,9 @@ namespace ellerix.Tests
         [Fact]
         public void WindLiftsTheCharacterUnderItWhichHoversAndDropsBackWhileTheWindBlows()
         {
-            Player player = Start(2);
+            Player player = Play.StartWorld(2);
             Play.Click(G + "GameUI(Clone)/GodPower/Wind");
-            Cast(160);
+            Play.Cast(160);
             Play.Until(() => Engine.Find(Power + "WindRect(Clone)") != null, 10);
             float top = 0;
             bool blew = false;
@@ -129,10 +100,10 @@ namespace ellerix.Tests
         [Fact]
         public void WaterRainsAtTheCastPointAndTheCharacterInItTakesTheRainState()
         {
-            Player player = Start(3, "Plain");
+            Player player = Play.StartWorld(3, "Plain");
             Animator wing = player.transform.Find("Sprite/Wing").GetComponent<Animator>();
             Play.Click(G + "GameUI(Clone)/GodPower/Water");
-            Cast(160);
+            Play.Cast(160);
             Play.Until(() => Object.FindObjectsOfType<Rain>().Length > 0);
             foreach (Rain drop in Object.FindObjectsOfType<Rain>()) Assert.InRange(Local(drop.transform.position).x, 128, 192);
             Play.Until(() => wing.currentState == "Rain");
@@ -144,10 +115,10 @@ namespace ellerix.Tests
         [Fact]
         public void ThunderStunsTheCharacterItHitsForTheSetTimeThenItWalksOn()
         {
-            Player player = Start(4, "Plain");
+            Player player = Play.StartWorld(4, "Plain");
             GameObject numb = player.transform.Find("EffectFolder").GetChild(0).gameObject;
             Play.Click(G + "GameUI(Clone)/GodPower/Thunder");
-            Cast(96);
+            Play.Cast(96);
             Play.Until(() => numb.activeSelf, 2);
             float x = player.transform.position.x;
             int still = 0;
@@ -167,15 +138,15 @@ namespace ellerix.Tests
         [Fact]
         public void ARestingRockTurnsTheCharacterAndAFallingOneCrushesIt()
         {
-            Player player = Start(1);
-            Cast(672);
+            Player player = Play.StartWorld(1);
+            Play.Cast(672);
             RockGimmick rock = Play.Find(Power + "Earth").GetComponent<RockGimmick>();
             Play.Until(() => player.Direction.IsLeft);
             Assert.Equal(RockGimmick.StoneState.Stay, rock.State);
             Assert.InRange(Local(player.transform.position).x, 600, 612);
 
             // It walks back under a rock cast where it will be when the rock comes down.
-            Cast(Local(player.transform.position).x - 440);
+            Play.Cast(Local(player.transform.position).x - 440);
             Play.Until(() => player.IsDead());
             Assert.Equal(RockGimmick.StoneState.Fall, rock.State);
             Assert.Empty(Engine.Errors);
@@ -184,9 +155,9 @@ namespace ellerix.Tests
         [Fact]
         public void ABoltCastOverABlockingRoofStrikesTheRoofAndSparesTheCharacterUnderIt()
         {
-            Player player = Start(4, "ThunderRoof");
+            Player player = Play.StartWorld(4, "ThunderRoof");
             Play.Click(G + "GameUI(Clone)/GodPower/Thunder");
-            Touch(96);
+            Play.Touch(96);
             Assert.Equal(new Vector2(96, 288), At(Power + "PowerPoint"));
             Input.SetTouch(TouchPhase.Ended, new Vector2(224, 300));
             Engine.RunFrame();

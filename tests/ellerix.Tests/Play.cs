@@ -9,17 +9,10 @@ namespace ellerix.Tests
     /// <summary>Runs the game as the host does: the Game scene from the placeholders, input, frames.</summary>
     static class Play
     {
-        public static readonly string Assets = FindAssets();
+        public static readonly string Assets = Loader.FindRoot();
 
-        static string FindAssets()
-        {
-            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-            {
-                string assets = Path.Combine(d.FullName, "src", "Assets");
-                if (Directory.Exists(assets)) return assets;
-            }
-            throw new DirectoryNotFoundException("src/Assets");
-        }
+        /// <summary>The test project's own files (Scenes/, Stages/).</summary>
+        public static readonly string Own = Path.GetFullPath(Path.Combine(Assets, "..", "..", "tests", "ellerix.Tests"));
 
         /// <summary>
         /// A fresh engine with the given scene loaded (Game unless named); prefs set by the caller survive.
@@ -29,7 +22,7 @@ namespace ellerix.Tests
         {
             Engine.Reset();
             Loader.Root = Assets;
-            Loader.Overlay = overlay == null ? null : Path.Combine(Assets, "..", "..", "tests", "ellerix.Tests", "Stages", overlay);
+            Loader.Overlay = overlay == null ? null : Path.Combine(Own, "Stages", overlay);
             if (prefs != null) prefs();
             Application.LoadLevel(scene);
         }
@@ -77,6 +70,45 @@ namespace ellerix.Tests
             Input.SetMouse(new Vector2(480, down ? 200 : 400), false);
             Engine.RunFrames(2); // the title reads the flick a frame later
             Until(() => !Game.Instance.ScrollCam.IsScrolling);
+        }
+
+        /// <summary>A tap with the mouse in the middle of the screen (the opening, the ending and the logos read it).</summary>
+        public static void Tap()
+        {
+            Input.SetMouse(new Vector2(480, 320), true);
+            Engine.RunFrame();
+            Input.SetMouse(new Vector2(480, 320), false);
+            Engine.RunFrame();
+        }
+
+        /// <summary>Boots with every world open and the opening seen, picks world n (1-4) on the title and taps to start its first stage.</summary>
+        public static Player StartWorld(int world, string overlay = null)
+        {
+            Boot(() =>
+            {
+                PlayerPrefs.SetInt("ellerix_op", 1);
+                PlayerPrefs.SetInt("ellerix_unlock_world", 4);
+            }, overlay);
+            for (int i = 1; i < world; i++) Flick(true);
+            StartStage();
+            Click("Game/GameScene(Clone)/GameUI(Clone)/TapToStart");
+            Until(() => Scene.State == GameScene.StateType.PlayStage);
+            return Scene.GamePlayer;
+        }
+
+        /// <summary>Finger 0 touches the game area at a stage's local x (screen x + 128) for a frame.</summary>
+        public static void Touch(float x)
+        {
+            Input.SetTouch(TouchPhase.Began, new Vector2(x + 128, 300));
+            Engine.RunFrame();
+        }
+
+        /// <summary>Touches at a stage's local x and lifts the finger a frame later: the selected god power is cast.</summary>
+        public static void Cast(float x)
+        {
+            Touch(x);
+            Input.SetTouch(TouchPhase.Ended, new Vector2(x + 128, 300));
+            Engine.RunFrame();
         }
 
         /// <summary>Clicks the title's i-th stage button and runs until the tap-to-start prompt (through any opening).</summary>

@@ -15,14 +15,6 @@ namespace ellerix.Tests
 
         static Vector3 PlayerAt { get { return Play.Scene.GamePlayer.transform.position; } }
 
-        static void Tap()
-        {
-            Input.SetMouse(new Vector2(480, 320), true);
-            Engine.RunFrame();
-            Input.SetMouse(new Vector2(480, 320), false);
-            Engine.RunFrame();
-        }
-
         static void AssertAt(Vector3 expected)
         {
             Assert.Equal(expected.x, PlayerAt.x, 0.5f);
@@ -36,7 +28,7 @@ namespace ellerix.Tests
             Play.Click(G + "TitleUI(Clone)/StageSelect/ScrollRect/Content/StageButton(Clone)[0]");
             Play.Until(() => scene.State == GameScene.StateType.Opening);
             int frames = 0;
-            Tap();
+            Play.Tap();
             Play.Until(() => { frames++; return scene.State != GameScene.StateType.Opening; });
             Assert.InRange(frames, 120, 200);
             Assert.Equal(1, PlayerPrefs.GetInt("ellerix_op"));
@@ -45,7 +37,7 @@ namespace ellerix.Tests
             scene = Play.Boot(OpeningSeen);
             Play.Click(G + "TitleUI(Clone)/StageSelect/ScrollRect/Content/StageButton(Clone)[0]");
             Play.Until(() => scene.State == GameScene.StateType.Opening);
-            Tap();
+            Play.Tap();
             Assert.Equal(GameScene.StateType.FadeIn, scene.State);
             Play.Until(() => scene.State == GameScene.StateType.TapToStart);
             Assert.Empty(Engine.Errors);

@@ -16,7 +16,7 @@ namespace ellerix.Tests
         public const string Push = "foley_prop_push_button_my_a_01";          // SE.SWITCH_ON: parallel, interval 0.25 s, 1 s
         public const string Block = "foley_movement_block_my_a_01";           // SE.MOBILE_MOVE: later preferred, fade 0.2 s, 1 s
 
-        static readonly string ScenePath = System.IO.Path.GetFullPath(System.IO.Path.Combine(Play.Assets, "..", "..", "tests", "ellerix.Tests", "Scenes", "Sound.json"));
+        static readonly string ScenePath = System.IO.Path.Combine(Play.Own, "Scenes", "Sound.json");
 
         /// <summary>Loads the scene and runs its first frame (Start).</summary>
         public static void Load()
@@ -37,11 +37,6 @@ namespace ellerix.Tests
         public static AudioSource[] Copies(string clip)
         {
             return UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.clip.name == clip && a.gameObject.name.EndsWith("(Clone)")).ToArray();
-        }
-
-        public static void Run(int frames)
-        {
-            Engine.RunFrames(frames);
         }
 
         /// <summary>Ends the scene, puts back the plugin statics and the platform, then checks that no message threw.</summary>
@@ -79,19 +74,19 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Enter);
 
             SoundControllerBase.Handle h = C.Play(SoundScene.Enter);
-            SoundScene.Run(30);
+            Engine.RunFrames(30);
             Assert.True(src.isPlaying);
             Assert.Equal(Heard, src.volume, 3);
             float at = src.time;
 
             C.Pause(h);
-            SoundScene.Run(30);
+            Engine.RunFrames(30);
             Assert.False(src.isPlaying);
             Assert.True(C.IsPause(SoundScene.Enter));
             Assert.Equal(at, src.time, 4);
 
             C.Pause(SoundScene.Enter); // a second pause resumes, where it stopped
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.True(src.isPlaying);
             Assert.Equal(at + 1f / 60f, src.time, 3);
 
@@ -107,19 +102,19 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Enter);
 
             Sound.Play(SE.UI_ENTER, 2); // fade in 0.5 s
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.True(src.isPlaying);
             Assert.Equal(0f, src.volume, 3);
-            SoundScene.Run(15);
+            Engine.RunFrames(15);
             Assert.InRange(src.volume, 0.1f, 0.3f);
-            SoundScene.Run(20);
+            Engine.RunFrames(20);
             Assert.Equal(Heard, src.volume, 3);
 
             Sound.StopByOrder(SE.UI_ENTER, 2); // fade out 0.5 s, then stop
-            SoundScene.Run(16);
+            Engine.RunFrames(16);
             Assert.True(src.isPlaying);
             Assert.InRange(src.volume, 0.1f, 0.3f);
-            SoundScene.Run(20);
+            Engine.RunFrames(20);
             Assert.False(src.isPlaying);
             Assert.True(C.IsStop(SoundScene.Enter));
         }
@@ -131,9 +126,9 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Enter);
 
             Sound.Play(SE.UI_ENTER, 1); // delay 0.5 s
-            SoundScene.Run(28);
+            Engine.RunFrames(28);
             Assert.False(src.isPlaying);
-            SoundScene.Run(6);
+            Engine.RunFrames(6);
             Assert.True(src.isPlaying);
             Assert.Equal(Heard, src.volume, 3);
         }
@@ -145,9 +140,9 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Bgm);
 
             Sound.Play(BGM.STAGE01);
-            SoundScene.Run(174); // 2.9 s: inside the loop, no jump yet
+            Engine.RunFrames(174); // 2.9 s: inside the loop, no jump yet
             Assert.Equal(2.9f, src.time, 2);
-            SoundScene.Run(12); // 3.1 s: past the loop end (3 s), back by one loop (2 s)
+            Engine.RunFrames(12); // 3.1 s: past the loop end (3 s), back by one loop (2 s)
             Assert.Equal(1.1f, src.time, 2);
             for (int i = 0; i < 360; i++) // 6 more seconds, well past the clip's 4 s: it keeps looping after the intro
             {
@@ -168,7 +163,7 @@ namespace ellerix.Tests
             for (int i = 0; i < pitches.Length; i++)
             {
                 C.PlayByOrder(SoundScene.Rain); // by name alone: an order id would choose the setting
-                SoundScene.Run(1);
+                Engine.RunFrames(1);
                 Assert.True(src.isPlaying);
                 pitches[i] = src.pitch;
                 C.Stop(SoundScene.Rain);
@@ -184,12 +179,12 @@ namespace ellerix.Tests
             SoundScene.Load();
 
             var first = C.PlayByOrder(SoundScene.Push);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.NotNull(first);
             Assert.Null(C.PlayByOrder(SoundScene.Push)); // within 0.25 s
-            SoundScene.Run(15);
+            Engine.RunFrames(15);
             var second = C.PlayByOrder(SoundScene.Push);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.NotNull(second);
             Assert.NotEqual(first.ID, second.ID);
 
@@ -208,41 +203,41 @@ namespace ellerix.Tests
             AudioSource bgm = SoundScene.Source(SoundScene.Bgm);
             Sound.Play(SE.UI_ENTER);
             Sound.Play(BGM.STAGE01);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.4f, se.volume, 3);  // player 1 × SE group 0.8 × master 0.5
             Assert.Equal(0.5f, bgm.volume, 3); // player 1 × BGM group 1 × master 0.5
 
             C.SetVolume(SoundScene.Enter, 0.5f);
             C.SetBassVolume("SE", 0.5f);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.1f, se.volume, 3);
             Assert.Equal(0.5f, bgm.volume, 3);
 
             Sound.MuteGroup(SEGroup.UI); // a group the scene does not have: nothing changes
             C.MuteGroup("SE");
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0f, se.volume, 3);
             Assert.Equal(0.5f, bgm.volume, 3);
             C.UnmuteGroup("SE");
 
             C.SetBassSystemMute("BGM", true);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.1f, se.volume, 3);
             Assert.Equal(0f, bgm.volume, 3);
             C.SetBassSystemMute("BGM", false);
 
             C.Mute = true;
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0f, se.volume, 3);
             Assert.Equal(0f, bgm.volume, 3);
             C.Mute = false;
 
             C._SetAdminMute(true);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0f, se.volume, 3);
             Assert.Equal(0f, bgm.volume, 3);
             C._SetAdminMute(false);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.1f, se.volume, 3);
             Assert.Equal(0.5f, bgm.volume, 3);
             Assert.True(se.isPlaying && bgm.isPlaying);
@@ -257,18 +252,18 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Enter);
 
             Sound.Play(SE.UI_ENTER, 1); // delay 0.5 s
-            SoundScene.Run(15);
+            Engine.RunFrames(15);
             C.Pause(SoundScene.Enter, 1);
-            SoundScene.Run(60);
+            Engine.RunFrames(60);
             Assert.False(src.isPlaying);
             Assert.True(C.IsPause(SoundScene.Enter));
 
             C.Resume(SoundScene.Enter, 1); // the delay goes on for its remaining 0.25 s
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.False(src.isPlaying);
-            SoundScene.Run(10);
+            Engine.RunFrames(10);
             Assert.False(src.isPlaying);
-            SoundScene.Run(10);
+            Engine.RunFrames(10);
             Assert.True(src.isPlaying);
             Assert.Equal(Heard, src.volume, 3);
         }
@@ -280,12 +275,12 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Enter);
 
             Sound.Play(SE.UI_ENTER, 3); // delay 0.5 s, then fade in 0.5 s
-            SoundScene.Run(28);
+            Engine.RunFrames(28);
             Assert.False(src.isPlaying);
-            SoundScene.Run(6);
+            Engine.RunFrames(6);
             Assert.True(src.isPlaying);
             Assert.InRange(src.volume, 0f, 0.1f);
-            SoundScene.Run(31);
+            Engine.RunFrames(31);
             Assert.Equal(Heard, src.volume, 3);
         }
 
@@ -296,12 +291,12 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Bgm);
 
             SoundControllerBase.Handle h = C.Play(SoundScene.Bgm); // no order id: setting 0 (fade out 0.5 s)
-            SoundScene.Run(10);
+            Engine.RunFrames(10);
             C.FadeOutStop(h);
-            SoundScene.Run(16);
+            Engine.RunFrames(16);
             Assert.True(src.isPlaying);
             Assert.InRange(src.volume, 0.1f, 0.4f);
-            SoundScene.Run(20);
+            Engine.RunFrames(20);
             Assert.False(src.isPlaying);
             Assert.True(C.IsStop(h));
         }
@@ -313,11 +308,11 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Enter);
 
             Sound.Play(SE.UI_ENTER, 2);
-            SoundScene.Run(40);
+            Engine.RunFrames(40);
             C.FadeOut(SoundScene.Enter); // 0.5 s, the setting played
-            SoundScene.Run(16);
+            Engine.RunFrames(16);
             Assert.InRange(src.volume, 0.1f, 0.3f);
-            SoundScene.Run(60);
+            Engine.RunFrames(60);
             Assert.Equal(0f, src.volume, 3);
             Assert.True(src.isPlaying);
             Assert.True(C.IsPlaying(SoundScene.Enter));
@@ -330,24 +325,24 @@ namespace ellerix.Tests
             AudioSource src = SoundScene.Source(SoundScene.Bgm);
 
             Sound.Play(BGM.STAGE01);
-            SoundScene.Run(30);
+            Engine.RunFrames(30);
             Sound.Pause(BGM.STAGE01, 1); // fade out 0.5 s, then pause
-            SoundScene.Run(16);
+            Engine.RunFrames(16);
             Assert.True(src.isPlaying);
             Assert.InRange(src.volume, 0.1f, 0.4f);
-            SoundScene.Run(20);
+            Engine.RunFrames(20);
             Assert.False(src.isPlaying);
             Assert.True(C.IsPause(SoundScene.Bgm));
             float at = src.time;
-            SoundScene.Run(30);
+            Engine.RunFrames(30);
             Assert.Equal(at, src.time, 4);
 
             Sound.Resume(BGM.STAGE01, 1); // from where it was, fading in 0.5 s
-            SoundScene.Run(16);
+            Engine.RunFrames(16);
             Assert.True(src.isPlaying);
             Assert.Equal(at + 16f / 60f, src.time, 2);
             Assert.InRange(src.volume, 0.1f, 0.4f);
-            SoundScene.Run(20);
+            Engine.RunFrames(20);
             Assert.Equal(0.5f, src.volume, 3);
         }
 
@@ -359,9 +354,9 @@ namespace ellerix.Tests
 
             Sound.Play(SE.UI_ENTER);
             C.SetPitch(SoundScene.Enter, 2f); // 5 s of clip in 2.5 s
-            SoundScene.Run(145);
+            Engine.RunFrames(145);
             Assert.True(C.IsPlaying(SoundScene.Enter));
-            SoundScene.Run(10);
+            Engine.RunFrames(10);
             Assert.True(C.IsStop(SoundScene.Enter));
             Assert.False(src.isPlaying);
         }
@@ -372,16 +367,16 @@ namespace ellerix.Tests
             SoundScene.Load();
 
             var first = C.PlayByOrder(SoundScene.Push);
-            SoundScene.Run(16);
+            Engine.RunFrames(16);
             var second = C.PlayByOrder(SoundScene.Push);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             C.Stop(first); // only that copy
             Assert.Equal(1, SoundScene.Copies("push").Count(a => a.isPlaying));
             Assert.True(C.IsPlaying(second));
 
-            SoundScene.Run(16);
+            Engine.RunFrames(16);
             var third = C.PlayByOrder(SoundScene.Push); // takes the stopped copy again
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(first.ID, third.ID);
             Assert.Equal(2, SoundScene.Copies("push").Length);
             Assert.Equal(2, SoundScene.Copies("push").Count(a => a.isPlaying));
@@ -396,11 +391,11 @@ namespace ellerix.Tests
             SoundScene.Load();
 
             var first = C.PlayByOrder(SoundScene.Block);
-            SoundScene.Run(10);
+            Engine.RunFrames(10);
             var second = C.PlayByOrder(SoundScene.Block);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.True(C.IsPlaying(first));
-            SoundScene.Run(14); // the earlier copy's 0.2 s fade-out ends in a stop
+            Engine.RunFrames(14); // the earlier copy's 0.2 s fade-out ends in a stop
             Assert.True(C.IsStop(first));
             Assert.True(C.IsPlaying(second));
             Assert.Equal(1, SoundScene.Copies("block").Count(a => a.isPlaying));
@@ -417,14 +412,14 @@ namespace ellerix.Tests
             C.Mute = false;
             C.SetBassSystemMute("SE", true);
             C.UnmuteGroup("SE");
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0f, se.volume, 3);
 
             C._SetAdminMute(false);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0f, se.volume, 3); // the group's own system mute still holds
             C.SetBassSystemMute("SE", false);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(Heard, se.volume, 3);
         }
 

@@ -24,7 +24,7 @@ namespace ellerix.Tests
             SoundScene.Load();
             Sound.Play(BGM.STAGE01);
             Sound.Play(SE.UI_ENTER);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
         }
 
         // ---- the jobs ----
@@ -37,7 +37,7 @@ namespace ellerix.Tests
             Assert.Equal(0.4f, Se, 3);
 
             Env.SoundBGMMute(true);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.True(Env.GetBGMMute());
             Assert.False(Env.GetSEMute());
             Assert.Equal(0f, Bgm, 3);
@@ -45,18 +45,18 @@ namespace ellerix.Tests
 
             Env.SoundBGMMute(false);
             Env.SoundSEMute(true);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.5f, Bgm, 3);
             Assert.Equal(0f, Se, 3);
 
             Env.SoundAllMute(true);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.True(Env.GetBGMMute() && Env.GetSEMute());
             Assert.Equal(0f, Bgm, 3);
             Assert.Equal(0f, Se, 3);
 
             Env.SoundAllMute(false);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.5f, Bgm, 3);
             Assert.Equal(0.4f, Se, 3);
         }
@@ -67,17 +67,17 @@ namespace ellerix.Tests
             Start(RuntimePlatform.IPhonePlayer);
 
             MusicPlayerInterface.HeadPhonePlugged = false;
-            SoundScene.Run(2); // the poll runs after the players' update: what is heard changes a frame later
+            Engine.RunFrames(2); // the poll runs after the players' update: what is heard changes a frame later
             Assert.Equal(0f, Bgm, 3);
             Assert.Equal(0f, Se, 3);
 
             MusicPlayerInterface.OSVolume = 0.5f;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.Equal(0.5f, Bgm, 3);
             Assert.Equal(0.4f, Se, 3);
 
             MusicPlayerInterface.MusicPlaying = true;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.Equal(0f, Bgm, 3);
             Assert.Equal(0.4f, Se, 3);
         }
@@ -96,18 +96,18 @@ namespace ellerix.Tests
             Assert.Equal(1, messages.WaitCount);
 
             Droid.OnHeadPhonePluggedOut();
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0f, Bgm, 3);
             Assert.Equal(0f, Se, 3);
             Assert.Equal(2, messages.WaitCount);
             Droid.OnVolumeButtonPressed();
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.5f, Bgm, 3);
             Assert.Equal(0.4f, Se, 3);
 
             Droid.OnHeadPhonePluggedOut();
             Droid.OnHeadPhonePluggedIn();
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.5f, Bgm, 3);
             Assert.Equal(0.4f, Se, 3);
             Assert.Equal(4, messages.WaitCount);
@@ -123,7 +123,7 @@ namespace ellerix.Tests
             Assert.True(AndroidInterface.HasAudioFocus); // taken at start on every platform
 
             Engine.ApplicationPause(true);
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(bgmMuted, Env.GetBGMMute());
             Assert.Equal(bgmMuted ? 0f : 0.5f, Bgm, 3);
             Assert.Equal(focusKept, AndroidInterface.HasAudioFocus);
@@ -139,18 +139,18 @@ namespace ellerix.Tests
 
             Engine.ApplicationPause(true);
             Engine.ApplicationPause(false);
-            SoundScene.Run(15);
+            Engine.RunFrames(15);
             Assert.True(Env.GetBGMMute());
             Engine.ApplicationPause(true); // ignored while the wait runs
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.False(Env.GetBGMMute()); // on the 16th frame
-            SoundScene.Run(1);
+            Engine.RunFrames(1);
             Assert.Equal(0.5f, Bgm, 3);
 
             Env.SoundBGMMute(true);
             Engine.ApplicationPause(true);
             Engine.ApplicationPause(false);
-            SoundScene.Run(30);
+            Engine.RunFrames(30);
             Assert.True(Env.GetBGMMute());
         }
 
@@ -161,21 +161,21 @@ namespace ellerix.Tests
 
             Env.SoundSEMute(true);
             MusicPlayerInterface.OSVolume = 0.5f; // no unplug before: the admin mute stays
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.True(Env.GetSEMute());
             Env.SoundSEMute(false);
 
             MusicPlayerInterface.MusicPlaying = true;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             MusicPlayerInterface.HeadPhonePlugged = false;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             MusicPlayerInterface.OSVolume = 0.8f; // other music plays: stays muted
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.Equal(0f, Bgm, 3);
             Assert.Equal(0f, Se, 3);
 
             MusicPlayerInterface.HeadPhonePlugged = true; // plugging in while the other music plays changes nothing
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.Equal(0f, Se, 3);
         }
 
@@ -185,21 +185,21 @@ namespace ellerix.Tests
             Start(RuntimePlatform.IPhonePlayer);
 
             MusicPlayerInterface.MusicPlaying = true;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             MusicPlayerInterface.MusicPlaying = false;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.Equal(0.5f, Bgm, 3);
 
             MusicPlayerInterface.MusicPlaying = true;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             MusicPlayerInterface.HeadPhonePlugged = false;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             MusicPlayerInterface.MusicPlaying = false;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.Equal(0f, Bgm, 3);
 
             MusicPlayerInterface.HeadPhonePlugged = true; // plugging back in, with no other music, unmutes all
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.Equal(0.5f, Bgm, 3);
             Assert.Equal(0.4f, Se, 3);
         }
@@ -220,7 +220,7 @@ namespace ellerix.Tests
 
             MusicPlayerInterface.HeadPhonePlugged = false;
             MusicPlayerInterface.MusicPlaying = true;
-            SoundScene.Run(2);
+            Engine.RunFrames(2);
             Assert.Equal(0.5f, Bgm, 3);
             Assert.Equal(0.4f, Se, 3);
         }

@@ -37,9 +37,7 @@ namespace ellerix.Tests
         {
             Play.Load("Logo");
             Engine.RunFrames(10);
-            Input.SetMouse(new Vector2(480, 320), true);
-            Engine.RunFrame();
-            Input.SetMouse(new Vector2(480, 320), false);
+            Play.Tap();
 
             SpriteRenderer logo = Play.Find("Logo").GetComponent<SpriteRenderer>();
             Play.Until(() => Engine.Find("Game") != null, 60);
@@ -49,7 +47,7 @@ namespace ellerix.Tests
         [Fact]
         public void SpriteButtonShrinksWhilePressedAndSendsOnTapOnlyWhenReleasedOverIt()
         {
-            Play.Load(Path.Combine(Play.Assets, "..", "..", "tests", "ellerix.Tests", "Scenes", "SpriteButton.json"));
+            Play.Load(Path.Combine(Play.Own, "Scenes", "SpriteButton.json"));
             GameObject button = Play.Find("TwitterButton");
             TapCounter counter = button.AddComponent<TapCounter>();
             Engine.RunFrame();
