@@ -30,5 +30,27 @@ namespace ellerix.Tests
             Assert.Equal(3, time.GameTime);
             Assert.Empty(Engine.Errors);
         }
+
+        [Fact]
+        public void LongFrameHoldsTheCharacterForTheNextStepAndShortFramesLetItWalkOn()
+        {
+            Player player = Play.StartWorld(1);
+            Engine.RunFrames(30);
+            int rate = Application.targetFrameRate;
+
+            Application.targetFrameRate = 5; // one frame of 0.2 s
+            Engine.RunFrame();
+            Application.targetFrameRate = rate;
+            float x = player.transform.position.x;
+            Engine.RunFrame();
+            Assert.True(TimeManager.Instance.isFrameSkipPause);
+            Assert.False(player.enabled);
+            Assert.Equal(x, player.transform.position.x);
+
+            Engine.RunFrames(2);
+            Assert.True(player.enabled);
+            Assert.True(player.transform.position.x > x);
+            Assert.Empty(Engine.Errors);
+        }
     }
 }
