@@ -70,11 +70,11 @@ namespace submit
             get { return 1f-timeRate; }
         }
         /// <summary>
-        /// 制限時間 - 残り時間
+        /// 経過時間(leftTimeが数えている)
         /// </summary>
         public float elapsedTime
         {
-            get { return limitTime - leftTime; }
+            get { return leftTime; }
         }
 
         /// <summary>
@@ -162,6 +162,16 @@ namespace submit
 					leftTime -= limitTime;
 				}
 				timeRate = leftTime / limitTime;
+				break;
+			case TYPE.LOOP_PINGPONG:
+				// 端に着いたら時間切れを返し、向きを変える
+				leftTime = Mathf.Clamp( leftTime, 0, limitTime);
+				timeRate = leftTime / limitTime;
+				mIsTimeUp = mIsPingPongUp ? timeRate >= 1 : timeRate <= 0;
+				if (mIsTimeUp)
+				{
+					mIsPingPongUp = !mIsPingPongUp;
+				}
 				break;
 			}
 			

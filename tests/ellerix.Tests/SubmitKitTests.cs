@@ -67,5 +67,21 @@ namespace ellerix.Tests
             Assert.Equal(1f, button.transform.localScale.x, 3);
             Assert.Equal(1, counter.taps);
         }
+
+        [Fact]
+        public void PingPongTimerReportsTimeUpAtEachEndAndTurnsBack()
+        {
+            submit.GameTimer timer = new submit.GameTimer(1f, submit.GameTimer.TYPE.LOOP_PINGPONG);
+            float step = 0.6f / Time.deltaTime;
+            Assert.False(timer.Update(step));
+            Assert.True(timer.Update(step));
+            Assert.Equal(1f, timer.timeRate, 3);
+            Assert.False(timer.Update(step));
+            Assert.Equal(0.4f, timer.timeRate, 3);
+            Assert.True(timer.Update(step));
+            Assert.Equal(0f, timer.timeRate, 3);
+            Assert.False(timer.Update(step));
+            Assert.Equal(0.6f, timer.timeRate, 3);
+        }
     }
 }
