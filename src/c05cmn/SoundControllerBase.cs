@@ -942,7 +942,7 @@ namespace c05cmn
         /// </summary>
         public void FadeOutAll()
         {
-            foreach (var x in SoundTable.Values)
+            foreach (var x in SoundHandleTable.Values)
             {
                 x.FadeOut();
             }

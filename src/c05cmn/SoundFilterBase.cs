@@ -22,7 +22,7 @@ namespace c05cmn
 	public FilterSpecies Filter;
 	
 	/// <summary>
-	/// freq is in Hz, and stays valid only below half the clip's sample rate; q is used by low and
+	/// freq is in Hz, and stays valid only below half the output sample rate; q is used by low and
 	/// high pass and the shelves, bw by band pass, notch and peaking, gain in dB by the shelves and
 	/// peaking.
 	/// </summary>
@@ -45,7 +45,7 @@ namespace c05cmn
 	float a2a0;
 	/// <summary>
 	/// Last two inputs and outputs per channel; they are sized in Awake from the clip's channel
-	/// count.
+	/// count, and grown to the output's channel count when that is larger.
 	/// </summary>
 	float[] in1;
 	float[] in2;
@@ -55,10 +55,9 @@ namespace c05cmn
 	
 	void Awake ()
 	{
-		// Needs an AudioSource with a clip at Awake; the sample rate and channel count are read
-		// once, so swapping to a clip with a different rate or layout leaves the coefficients and
-		// buffers wrong.
-		mSamplerate = audio.clip.frequency;//サンプリングレート取得
+		// Needs an AudioSource with a clip at Awake. The filter runs on the mixer's output, so the
+		// coefficients use the output sample rate, not the clip's.
+		mSamplerate = AudioSettings.outputSampleRate;//サンプリングレート取得
 		setVariables();
 		in1 = new float[audio.clip.channels];
 		in2 = new float[audio.clip.channels];
@@ -73,6 +72,13 @@ namespace c05cmn
 		// inspector takes effect on the next audio block.
 		if (mCurrentFilter != Filter || mCurrentFreq != freq || mCurrentQ != q || mCurrentBw != bw || mCurrentGain != gain) //if variables are changed: update
 			setVariables ();
+		// A mono clip on a stereo output hands in more channels than the clip has.
+		if (in1.Length < channels) {
+			in1 = new float[channels];
+			in2 = new float[channels];
+			out1 = new float[channels];
+			out2 = new float[channels];
+		}
 		//2nd order filter
 		for (int i = 0; i < data.Length; i += channels) {
 			for (int c = 0; c < channels; c++) {

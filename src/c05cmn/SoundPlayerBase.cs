@@ -58,6 +58,7 @@ namespace c05cmn
         protected STATE state;
         protected float localVolume;
         protected float playTimer;
+        protected float delayFadeInSec;
         private int activeAnchor;
         private bool waitAnchorJump;
         private int lastSelect = -1;
@@ -214,8 +215,8 @@ namespace c05cmn
 
         public void DelayPlayFadeIn(float delaySec, float fadeInsSec)
         {
-            // Only the delay and a fade-in flag are stored; the fade time used later is always
-            // Current.FadeInSec, not the value passed here.
+            // The fade time is kept for DelayUpdate, which starts the fade-in after the delay.
+            delayFadeInSec = fadeInsSec;
             Delay.Setup(delaySec, true);
             Delay.Start();
         }
@@ -528,12 +529,12 @@ namespace c05cmn
             int id = 0;
             if (SettingList.Count > 0)
             {
-                // With smart random on and only one setting, id 0 equals lastSelect after the
-                // first pick and this loop never ends.
+                // With only one setting there is nothing else to pick, so smart random is not
+                // applied.
                 do
                 {
                     id = Random.Range(0, SettingList.Count);
-                } while (RandomSet.IsSmartRandom && id == lastSelect);
+                } while (RandomSet.IsSmartRandom && SettingList.Count > 1 && id == lastSelect);
             }
             lastSelect = id;
 
@@ -566,7 +567,7 @@ namespace c05cmn
         {
             get
             {
-                return this.audio;
+                return audios;
             }
         }
 
@@ -734,9 +735,9 @@ namespace c05cmn
                 int _nextTriggerSamples = AnchorList[activeAnchor].JumpTriggerSamples + AnchorList[activeAnchor].JumpSamples;
 
                 audios.timeSamples += AnchorList[activeAnchor].JumpSamples;
-                // Converts the skipped samples to seconds so the auto-stop timer stays in step,
-                // e.g. 44100 samples at 44100 Hz and pitch 1 add 1 second.
-                playTimer += ((float)AnchorList[activeAnchor].JumpSamples / (float)audios.clip.frequency) * audios.pitch;
+                // Converts the skipped samples to playing seconds so the auto-stop timer stays in
+                // step, e.g. 44100 samples at 44100 Hz add 1 second at pitch 1 and 0.5 at pitch 2.
+                playTimer += ((float)AnchorList[activeAnchor].JumpSamples / (float)audios.clip.frequency) / audios.pitch;
 
                 activeAnchor++;
                 if (activeAnchor >= AnchorList.Count)
@@ -803,9 +804,9 @@ namespace c05cmn
                 {
                     if (Delay.IsNextFadeIn())
                     {
-                        // Fades in from the current fade volume rather than from zero, so a
-                        // delayed fade-in resumes from wherever an earlier fade left it.
-                        PlayFadeIn(Fade.GetVolume(), 1.0f, Current.FadeInSec);
+                        // Fades in from the volume of a fade still under way, so a delayed fade-in
+                        // resumes from wherever it left off; else from zero.
+                        PlayFadeIn(Fade.IsActive() ? Fade.GetVolume() : 0.0f, 1.0f, delayFadeInSec);
                     }
                     else
                     {

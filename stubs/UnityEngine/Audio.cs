@@ -28,6 +28,12 @@ namespace UnityEngine
         public int samples { get { return (int)(clipLength * clipFrequency); } }
     }
 
+    /// <summary>The mixer's output; the placeholder clips share its rate.</summary>
+    public static class AudioSettings
+    {
+        public static int outputSampleRate { get { return 44100; } }
+    }
+
     /// <summary>
     /// Plays in frame time: while playing and not paused, Update moves time on by deltaTime * pitch;
     /// without loop it stops at the clip's end (time back to 0), with loop it wraps.

@@ -171,6 +171,14 @@ namespace ellerix.Tests
             Assert.Contains(1f, pitches);
             Assert.Contains(2f, pitches);
             for (int i = 1; i < pitches.Length; i++) Assert.NotEqual(pitches[i - 1], pitches[i]);
+
+            Play.Find("SoundManager/SE/" + SoundScene.Rain).GetComponent<SoundPlayer>().SettingList.RemoveAt(1);
+            Assert.True(System.Threading.Tasks.Task.Run(() => // one setting left: played twice, it can't pick another
+            {
+                C.PlayByOrder(SoundScene.Rain);
+                C.Stop(SoundScene.Rain);
+                C.PlayByOrder(SoundScene.Rain);
+            }).Wait(5000));
         }
 
         [Fact]
@@ -282,6 +290,12 @@ namespace ellerix.Tests
             Assert.InRange(src.volume, 0f, 0.1f);
             Engine.RunFrames(31);
             Assert.Equal(Heard, src.volume, 3);
+
+            C.Stop(SoundScene.Enter); // again, after that fade-in has ended
+            Sound.Play(SE.UI_ENTER, 3);
+            Engine.RunFrames(34);
+            Assert.True(src.isPlaying);
+            Assert.InRange(src.volume, 0f, 0.1f);
         }
 
         [Fact]
@@ -359,6 +373,16 @@ namespace ellerix.Tests
             Engine.RunFrames(10);
             Assert.True(C.IsStop(SoundScene.Enter));
             Assert.False(src.isPlaying);
+
+            SoundPlayer player = Play.Find("SoundManager/SE/" + SoundScene.Enter).GetComponent<SoundPlayer>();
+            player.IsAnchorJump = true; // at 0.5 s of clip, skip 1 s: 3.5 s of clip left, 1.75 s at pitch 2
+            player.AnchorList.Add(new SoundPlayerBase.AnchorSettings { JumpTriggerSamples = 22050, JumpSamples = 44100 });
+            Sound.Play(SE.UI_ENTER);
+            C.SetPitch(SoundScene.Enter, 2f);
+            Engine.RunFrames(110);
+            Assert.True(C.IsPlaying(SoundScene.Enter));
+            Engine.RunFrames(15);
+            Assert.True(C.IsStop(SoundScene.Enter));
         }
 
         [Fact]
@@ -464,6 +488,7 @@ namespace ellerix.Tests
         public void LowPassOnAPlayerPassesTheLowToneAndCutsTheHighOne()
         {
             SoundScene.Load();
+            Assert.True(Engine.Call(Filter(), "OnAudioFilterRead", new float[12], 6)); // a stereo clip on a 5.1 output
             float[] gain = Gains(Filter(), 200f, 8000f); // cutoff 1000 Hz; each channel keeps its own history
 
             Assert.InRange(gain[0], 0.95f, 1.05f);
