@@ -27,9 +27,8 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (player == null) {
-				// This returns rather than continues, so the first collider without a Player on
-				// its parent stops handling of every later collider in the same event.
-				return;
+				// Skips only this collider; later colliders in the same event are still handled.
+				continue;
 			}
 			// Subclasses override this two-argument overload to react per player; the one-argument
 			// version only filters and looks up.
@@ -61,9 +60,8 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (player == null) {
-				// Stops the whole loop, so exiting colliders after one without a Player are
-				// skipped.
-				return;
+				// Skips only this collider; the exiting colliders after it are still handled.
+				continue;
 			}
 			
 			OnTriggerExitPlayer(triggerEvent, player);
@@ -89,9 +87,8 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (enemy == null) {
-			  // Ends the call on the first collider without an Enemy; remaining colliders in
-			  // EnterColliders are not handled.
-			  return;
+			  // Skips only this collider; remaining colliders in EnterColliders are still handled.
+			  continue;
 			}
 			
 			OnTriggerEnterEnemy(triggerEvent, enemy);
@@ -115,9 +112,8 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (enemy == null) {
-			  // Ends the call on the first exiting collider without an Enemy, so later ones are
-			  // skipped.
-			  return;
+			  // Skips only this exiting collider; later ones are still handled.
+			  continue;
 			}
 			
 			OnTriggerExitEnemy(triggerEvent, enemy);
@@ -135,17 +131,16 @@ public class BaseObject : MonoBehaviour {
 		BaseGodPower godPower = null;
 
 		// Walks up the parent chain until a BaseGodPower is found or an object with no parent is
-		// reached; returns null if the walk ends without one.
+		// reached, the root included; returns null if the walk ends without one.
 		while (godPower == null) {
 		 	godPower = go.GetComponent<BaseGodPower>();
 		 	if (godPower == null) {
+				// もう親が無い場合は抜ける
+				if (go.transform.parent == null) {
+					break;
+				}
 			 	go = go.transform.parent.gameObject;
 		 	}
-			
-			// もう親が無い場合は抜ける
-			if (go.transform.parent == null) {
-				break;
-			}
 		}
 		
 		return godPower;
@@ -164,9 +159,9 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (godPower == null) {
-				// A collider without a BaseGodPower above it ends the whole call, so colliders
-				// later in EnterColliders are not handled in this event.
-				return;
+				// A collider without a BaseGodPower above it is skipped; colliders later in
+				// EnterColliders are still handled in this event.
+				continue;
 			}
 			
 			// 種類に合わせて処理する
@@ -217,9 +212,9 @@ public class BaseObject : MonoBehaviour {
 			BaseGodPower godPower = GetAttachGodPowerComponent(col.transform.gameObject);
 			// 見つからなかったら終わり
 			if (godPower == null) {
-			// A collider without a BaseGodPower above it ends the call for all remaining stay
-			// colliders.
-			return;
+			// A collider without a BaseGodPower above it is skipped; the remaining stay colliders
+			// are still handled.
+			continue;
 			}
 		
 		// 種類に合わせて処理する
@@ -267,8 +262,8 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (godPower == null) {
-				// Ends the call on the first exiting collider without a BaseGodPower above it.
-				return;
+				// Skips an exiting collider without a BaseGodPower above it.
+				continue;
 			}
 			
 			// 種類に合わせて処理する
@@ -313,17 +308,16 @@ public class BaseObject : MonoBehaviour {
 		Gimmick gimmick = null;
 
 		// Same upward walk as the god power lookup: stops at the first Gimmick found or when an
-		// object with no parent is reached, returning null otherwise.
+		// object with no parent has been checked, returning null otherwise.
 		while (gimmick == null) {
 		 	gimmick = go.GetComponent<Gimmick>();
 		 	if (gimmick == null) {
+				// もう親が無い場合は抜ける
+				if (go.transform.parent == null) {
+					break;
+				}
 			 	go = go.transform.parent.gameObject;
 		 	}
-			
-			// もう親が無い場合は抜ける
-			if (go.transform.parent == null) {
-				break;
-			}
 		}
 		
 		return gimmick;
@@ -343,9 +337,9 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (gimmick == null) {
-				// The first collider without a Gimmick above its parent ends the call, so later
-				// colliders in this event are skipped.
-				return;
+				// A collider without a Gimmick above its parent is skipped; later colliders in this
+				// event are still handled.
+				continue;
 			}
 			
 			// 種類に合わせて処理する
@@ -415,9 +409,9 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (gimmick == null) {
-			// Ends the call for all remaining stay colliders when one has no Gimmick above its
-			// parent.
-			return;
+			// Skips a stay collider with no Gimmick above its parent; the remaining ones are still
+			// handled.
+			continue;
 			}
 		
 		// 種類に合わせて処理する
@@ -486,8 +480,8 @@ public class BaseObject : MonoBehaviour {
 			
 			// 見つからなかったら終わり
 			if (gimmick == null) {
-				// Ends the call on the first exiting collider with no Gimmick above its parent.
-				return;
+				// Skips an exiting collider with no Gimmick above its parent.
+				continue;
 			}
 			
 			// 種類に合わせて処理する

@@ -90,7 +90,7 @@ namespace ellerix
 				childBridge.MoveRotation( turnAngle );
 				
 				// 回転終了判定
-				if ( childBridge.transform.localRotation.z == endTurn ) {
+				if ( timer >= turningTime ) {
 					timer = 0;
 					childBridge.MoveRotation( endTurn );
 					isTurning = false;

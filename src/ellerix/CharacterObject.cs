@@ -182,10 +182,9 @@ namespace ellerix
 				return;
 			}
 
-			// Caps speed at CannonSpeed scaled by time. The threshold squares CannonSpeed but
-			// multiplies TimeScale only once, so it equals max*max only when TimeScale is 1; at
-			// TimeScale 0.5 and CannonSpeed 10 the clamp starts above 7.07 and clamps to 5.
-			float velocityMagnitude = CannonSpeed * CannonSpeed * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale;
+			// Caps speed at CannonSpeed scaled by time. The threshold is max*max, compared with the
+			// squared speed; at TimeScale 0.5 and CannonSpeed 10 speeds above 5 clamp to 5.
+			float velocityMagnitude = CannonSpeed * CannonSpeed * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale;
 			float max = CannonSpeed * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale;
 
 			if(velocityMagnitude < rigidbody2D.velocity.sqrMagnitude)
@@ -612,7 +611,8 @@ namespace ellerix
 				return;
 			}
 
-			// sin波の算出
+			// sin波の算出 (雷の揺れで残った横のずれも戻す)
+			GameObjectUtil.SetLocalPositionX(spriteObject,0);
 			GameObjectUtil.SetLocalPositionY(spriteObject,Mathf.Sin(visualSwayCycle * timer) * visualSwayWidth);
 			
 			Timers[TimerType.VisualSway] = timer;

@@ -125,9 +125,9 @@ namespace ellerix
 		private void FireOutPhase()
 		{
 			fxTimer -= Time.deltaTime * TimeManager.Instance.TimeScale;
-			// This is a per-frame step, so how fast the flames shrink depends on frame rate.
-			// Update overwrites the lifetime each frame before this runs.
-			effect.startLifetime -= 0.1f;
+			// Update sets the full lifetime each frame before this runs; it shrinks with the
+			// remaining second.
+			effect.startLifetime *= fxTimer;
 			
 			if ( fxTimer <= 0 ) {
 				effect.gameObject.SetActive( false );

@@ -124,8 +124,7 @@ namespace ellerix
                 ground.transform.position = deadPos;
                 if (ground.gameObject.activeSelf)
                 {
-                    // Return adds the piece to its pool again, so every reset adds duplicate
-                    // entries for active pieces.
+                    // Return leaves the pool as it is, since the piece is already in it.
                     Return(ground);
                     ground.gameObject.SetActive(false);
                 }
@@ -156,14 +155,18 @@ namespace ellerix
         }
 
         /// <summary>
-        /// Parks and turns off the piece, then appends it to its type pool, which already holds it.
+        /// Parks and turns off the piece, then appends it to its type pool unless the pool already
+        /// holds it.
         /// </summary>
         public void Return(Ground gr)
         {
             gr.transform.position = deadPos;
             gr.gameObject.SetActive(false);
 			//リストに入る検索が短くなる
-			containerList[(int)gr.Type].Pool.Add(gr);
+			if (!containerList[(int)gr.Type].Pool.Contains(gr))
+			{
+				containerList[(int)gr.Type].Pool.Add(gr);
+			}
         }
     }
 }

@@ -61,8 +61,12 @@ namespace ellerix
 		{
 			int rtn = 0;
 			for (var i = 0; i < layers.Length; i++) {
-				// The & 31 keeps the shift in range; an unknown name gives -1, which sets bit 31.
-				rtn |= 1 << (LayerMask.NameToLayer(layers[i]) & 31);
+				// An unknown name gives -1 and adds no layer.
+				int layer = LayerMask.NameToLayer(layers[i]);
+				if (layer < 0) {
+					continue;
+				}
+				rtn |= 1 << layer;
 			}
 			return rtn;
 		}

@@ -11,9 +11,9 @@ public class Obi : MonoBehaviour
 
     void Awake()
     {
-        // Integer division gives tileV / 2 copies on each side; tileV 3 gives i = -1 and 0, so an
-        // odd count keeps the layout symmetric around the origin.
-        for(int i = -tileV / 2; i < tileV / 2; i++)
+        // Integer division gives tileV / 2 copies on each side of the centre one; tileV 3 gives
+        // i = -1, 0 and 1, so an odd count keeps the layout symmetric around the origin.
+        for(int i = -tileV / 2; i <= tileV / 2; i++)
         {
             GameObject belt = Instantiate(Resources.Load("ellerix/Prefabs/Background/ObiBelt")) as GameObject;
             belt.transform.SetParent(this.transform);

@@ -511,6 +511,7 @@ namespace ellerix
       m_ColBox.enabled = true;
       m_State = StoneState.Stay;
       m_EarthPower.IsHitGround = true;
+      m_EarthPower.State = m_State;
     }
 
     // 落下状態へ遷移

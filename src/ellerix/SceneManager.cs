@@ -90,7 +90,7 @@ namespace ellerix
             requestSceneType = SceneType.None;
 
             // 処理終了
-            return false;
+            return true;
         }
 
         /// <summary>

@@ -199,13 +199,13 @@ namespace ellerix
         /// </summary>
         private void CheckTargets()
         {
+            targetObjects.Clear();
+
             // スイッチの橋は、スイッチがONのまま動かないので動的生成しない
             if (info.transform.parent.name == "SwitchBridge")
             {
                 return;
             }
-
-            targetObjects.Clear();
 
             var items = info.transform.parent.GetComponentsInChildren<InfoGimmick>();
 

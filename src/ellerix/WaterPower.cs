@@ -92,9 +92,8 @@ namespace ellerix
 				}
 			}
 
-			// Rain bursts run on unscaled time while the power's life uses scaled time; each burst
-			// makes four drops.
-			m_CreateTime -= Time.deltaTime;
+			// Rain bursts run on scaled time like the power's life; each burst makes four drops.
+			m_CreateTime -= Time.deltaTime * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale;
 			
 			if (m_CreateTime <= 0) {
 				

@@ -154,6 +154,7 @@ namespace ellerix.Tests
 
             Play.Until(() => toggle.OnFlag);
             Play.Until(() => Near(bridge.eulerAngles.z, 270));
+            Play.Until(() => !Find<BridgeGimmick>().IsTurning, 5);
             Play.Until(() => Local(player).x > 256);
             Cast("Thunder", 160);
             Play.Until(() => !toggle.OnFlag, 60);
@@ -177,6 +178,14 @@ namespace ellerix.Tests
             Engine.RunFrames(120);
             Assert.True(normal.OnFlag);
             Assert.Equal(224 + 128, Local(Find<NormalGround>()).y, 0.01f);
+
+            Play.Click(G + "GameUI(Clone)/PauseButton");
+            Play.Until(() => Play.Scene.State == GameScene.StateType.Pause);
+            Play.Click(G + "PauseUI(Clone)/Window/RetryButton");
+            Play.Until(() => Play.Scene.State == GameScene.StateType.TapToStart);
+            var grounds = (System.Collections.Generic.List<GroundManager.GroundContainer>)typeof(GroundManager)
+                .GetField("containerList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GroundManager.Instance);
+            foreach (GroundManager.GroundContainer pool in grounds) Assert.Equal(pool.Pool.Count, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(pool.Pool))); // the retry put each block back once
             Assert.Empty(Engine.Errors);
         }
 
@@ -213,6 +222,26 @@ namespace ellerix.Tests
             Assert.False(enemy.IsDead());
             Assert.InRange(Vector3.Distance(enemy.transform.position, player.transform.position), 40, 53);
             Assert.Empty(Engine.Errors);
+        }
+
+        // ---- the rules under them ----
+
+        [Fact]
+        public void AGimmickOrGodPowerOnTheRootIsFoundAndAParentlessObjectWithoutOneGivesNone()
+        {
+            Engine.Reset();
+            GameObject root = new GameObject("Root");
+            Gimmick gimmick = root.AddComponent<Gimmick>();
+            BaseGodPower power = root.AddComponent<BaseGodPower>();
+            GameObject mid = new GameObject("Mid");
+            mid.transform.parent = root.transform;
+            GameObject collider = new GameObject("Collider");
+            collider.transform.parent = mid.transform;
+
+            Assert.Same(gimmick, gimmick.GetAttachGimmickComponent(mid));
+            System.Reflection.MethodInfo godPowerOf = typeof(BaseObject).GetMethod("GetAttachGodPowerComponent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.Same(power, godPowerOf.Invoke(gimmick, new object[] { collider }));
+            Assert.Null(godPowerOf.Invoke(gimmick, new object[] { new GameObject("Loose") }));
         }
     }
 }

@@ -67,6 +67,7 @@ namespace ellerix.Tests
             Play.Until(() => rock.State == RockGimmick.StoneState.RollRight);
             Assert.InRange(Local(rock.transform.position).y, 96, 160);
             Play.Until(() => rock.State == RockGimmick.StoneState.Stay, 600);
+            Assert.Equal(RockGimmick.StoneState.Stay, rock.GetComponent<EarthPower>().State);
             Vector2 end = Local(rock.transform.position);
             Engine.RunFrames(60);
             Assert.Equal(end, Local(rock.transform.position));
@@ -130,6 +131,7 @@ namespace ellerix.Tests
             Assert.InRange(still, 115, 125);
             Engine.RunFrames(10);
             Assert.True(player.transform.position.x > x + 10);
+            Assert.Equal(0f, player.transform.Find("Sprite").localPosition.x); // the shake is gone on the flat floor
             Assert.Empty(Engine.Errors);
         }
 
