@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -183,9 +186,9 @@ namespace ellerix.Tests
             Play.Until(() => Play.Scene.State == GameScene.StateType.Pause);
             Play.Click(G + "PauseUI(Clone)/Window/RetryButton");
             Play.Until(() => Play.Scene.State == GameScene.StateType.TapToStart);
-            var grounds = (System.Collections.Generic.List<GroundManager.GroundContainer>)typeof(GroundManager)
-                .GetField("containerList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GroundManager.Instance);
-            foreach (GroundManager.GroundContainer pool in grounds) Assert.Equal(pool.Pool.Count, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(pool.Pool))); // the retry put each block back once
+            var grounds = (List<GroundManager.GroundContainer>)typeof(GroundManager)
+                .GetField("containerList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GroundManager.Instance);
+            foreach (GroundManager.GroundContainer pool in grounds) Assert.Equal(pool.Pool.Count, pool.Pool.Distinct().Count()); // the retry put each block back once
             Assert.Empty(Engine.Errors);
         }
 
@@ -239,7 +242,7 @@ namespace ellerix.Tests
             collider.transform.parent = mid.transform;
 
             Assert.Same(gimmick, gimmick.GetAttachGimmickComponent(mid));
-            System.Reflection.MethodInfo godPowerOf = typeof(BaseObject).GetMethod("GetAttachGodPowerComponent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            MethodInfo godPowerOf = typeof(BaseObject).GetMethod("GetAttachGodPowerComponent", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.Same(power, godPowerOf.Invoke(gimmick, new object[] { collider }));
             Assert.Null(godPowerOf.Invoke(gimmick, new object[] { new GameObject("Loose") }));
         }
