@@ -106,12 +106,12 @@ namespace c05cmn
             {
                 if (IntervalClear())
                 {
-                    var x = Pop();
-                    if (x)
+                    var player = Pop();
+                    if (player)
                     {
-                        x.PlayByOrder(position, id);
-                        Backup(x);
-                        return x;
+                        player.PlayByOrder(position, id);
+                        Backup(player);
+                        return player;
                     }
                 }
 
@@ -126,8 +126,8 @@ namespace c05cmn
             {
                 if (IntervalClear())
                 {
-                    var x = Pop();
-                    if (x)
+                    var player = Pop();
+                    if (player)
                     {
                         // Clip number 0 is used when the template is not random.
                         int no = 0;
@@ -136,9 +136,9 @@ namespace c05cmn
                             no = Original.GetRandomSelect();
                         }
 
-                        x.PlayByOrder(position, no);
-                        Backup(x);
-                        return x;
+                        player.PlayByOrder(position, no);
+                        Backup(player);
+                        return player;
                     }
                 }
 
@@ -181,16 +181,16 @@ namespace c05cmn
 
             public int PlayingCount()
             {
-                int no = 0;
+                int count = 0;
                 foreach (var x in soundList)
                 {
                     if (x.IsPlaying())
                     {
-                        ++no;
+                        ++count;
                     }
                 }
 
-                return no;
+                return count;
             }
 
             /// <summary>
