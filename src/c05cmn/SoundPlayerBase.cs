@@ -737,7 +737,7 @@ namespace c05cmn
                 audios.timeSamples += AnchorList[activeAnchor].JumpSamples;
                 // Converts the skipped samples to playing seconds so the auto-stop timer stays in
                 // step, e.g. 44100 samples at 44100 Hz add 1 second at pitch 1 and 0.5 at pitch 2.
-                playTimer += ((float)AnchorList[activeAnchor].JumpSamples / (float)audios.clip.frequency) / audios.pitch;
+                playTimer += ((float)AnchorList[activeAnchor].JumpSamples / audios.clip.frequency) / audios.pitch;
 
                 activeAnchor++;
                 if (activeAnchor >= AnchorList.Count)
