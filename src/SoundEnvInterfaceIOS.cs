@@ -64,8 +64,8 @@ public class SoundEnvInterfaceIOS : MonoBehaviour
 	{
 		// Only the first instance survives; a copy arriving with a newly loaded scene destroys
 		// itself so the DontDestroyOnLoad object stays the only one.
-		SoundEnvInterfaceIOS[] other = GameObject.FindObjectsOfType(typeof(SoundEnvInterfaceIOS)) as SoundEnvInterfaceIOS[];
-		if (other.Length >= 2)
+		SoundEnvInterfaceIOS[] instances = GameObject.FindObjectsOfType(typeof(SoundEnvInterfaceIOS)) as SoundEnvInterfaceIOS[];
+		if (instances.Length >= 2)
 		{
 			Destroy(gameObject);
 			return;
