@@ -1146,8 +1146,8 @@ namespace c05cmn
         {
             if (!SoundTable.ContainsKey(name))
             {
-                // This is the class above, not UnityEngine.Debug, so an unknown name produces no
-                // output and simply returns false.
+                // This is the global Debug class, not UnityEngine.Debug, so an unknown name
+                // produces no output and simply returns false.
                 Debug.LogError("<color=red>There is NO sound file [" + name + "] !</color>");
                 return false;
             }
