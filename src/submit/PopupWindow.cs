@@ -30,7 +30,7 @@ namespace submit
 		/// <summary>
 		/// Holds a STATE value: 0 FIRST, 1 LATE_POPUP, 2 NO_POPUP_FOREVER.
 		/// </summary>
-		public int mState = 0;
+		public int mState = (int)STATE.FIRST;
 
 		private bool mIsPopup = false;
 		private bool mIsPopupWait = false;
@@ -180,17 +180,17 @@ namespace submit
 				Application.OpenURL(url);
 				mIsPopup = false;
 				// After opening the review page the popup is never offered again.
-				mState = 2;
+				mState = (int)STATE.NO_POPUP_FOREVER;
 				PlayerPrefs.SetInt(STATE_KEY, mState);
 				break;
 			case PopupUtility.RESULT.NO_LATE:
 				mIsPopup = false;
-				mState = 1;
+				mState = (int)STATE.LATE_POPUP;
 				PlayerPrefs.SetInt(STATE_KEY, mState);
 				break;
 			case PopupUtility.RESULT.NO_FORVER:
 				mIsPopup = false;
-				mState = 2;
+				mState = (int)STATE.NO_POPUP_FOREVER;
 				PlayerPrefs.SetInt(STATE_KEY, mState);
 				break;
 			}
