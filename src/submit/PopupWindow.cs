@@ -82,8 +82,8 @@ namespace submit
 		static public void AddLaunchCount()
 		{
 			// After "never show again" the launch count is no longer increased.
-			STATE launch = (STATE)PlayerPrefs.GetInt(STATE_KEY, (int)STATE.FIRST);
-			if (STATE.NO_POPUP_FOREVER == launch)
+			STATE state = (STATE)PlayerPrefs.GetInt(STATE_KEY, (int)STATE.FIRST);
+			if (STATE.NO_POPUP_FOREVER == state)
 			{
 				return;
 			}
