@@ -164,7 +164,7 @@ public class GameData : MonoBehaviour
     public void UnlockAllWorld()
     {
         // デバッグのため
-        unlockWorldCount = (int)SingletonMonoBehaviour<WorldManager>.Instance.MaxWorld;
+        unlockWorldCount = SingletonMonoBehaviour<WorldManager>.Instance.MaxWorld;
         // Index is unlockWorldCount - 1 because the unlock counts are 1-based; MaxWorld of 3 reads
         // WorldList[2].
         unlockStageCount = SingletonMonoBehaviour<WorldManager>.Instance.WorldList[unlockWorldCount - 1].StageList.Count;
@@ -410,8 +410,8 @@ public class GameData : MonoBehaviour
             return;
 
         // 最終ステージの場合
-        if (unlockWorldCount == (int)SingletonMonoBehaviour<WorldManager>.Instance.MaxWorld &&
-            unlockStageCount == SingletonMonoBehaviour<WorldManager>.Instance.WorldList[(int)SingletonMonoBehaviour<WorldManager>.Instance.MaxWorld - 1].StageList.Count)
+        if (unlockWorldCount == SingletonMonoBehaviour<WorldManager>.Instance.MaxWorld &&
+            unlockStageCount == SingletonMonoBehaviour<WorldManager>.Instance.WorldList[SingletonMonoBehaviour<WorldManager>.Instance.MaxWorld - 1].StageList.Count)
             return;
 
         unlockStageCount++;
@@ -422,7 +422,7 @@ public class GameData : MonoBehaviour
         {
             unlockStageCount = 1;
 
-            if (unlockWorldCount < (int)SingletonMonoBehaviour<WorldManager>.Instance.MaxWorld)
+            if (unlockWorldCount < SingletonMonoBehaviour<WorldManager>.Instance.MaxWorld)
             {
                 unlockWorldCount++;
                 PlayerPrefs.SetInt(ID_UNLOCK_WORLD, unlockWorldCount);
