@@ -461,27 +461,27 @@ public class GameData : MonoBehaviour
         var elementCount = worldRankList[world].RankList[stage].Scores.Count;
 
         // 順位を入れ替えるために、一時的に配列を保存しとく
-        var tmp1 = new float[elementCount];
-        // Selection sort: tmp1 is consumed by overwriting each minimum with TimeMax + 1, and tmp2
+        var rest = new float[elementCount];
+        // Selection sort: rest is consumed by overwriting each minimum with TimeMax + 1, and sorted
         // collects the minima in order.
-        var tmp2 = new float[elementCount];
+        var sorted = new float[elementCount];
         for (int i = 0; i < elementCount; i++)
         {
-            tmp1[i] = worldRankList[world].RankList[stage].Scores[i];
-            tmp2[i] = worldRankList[world].RankList[stage].Scores[i];
+            rest[i] = worldRankList[world].RankList[stage].Scores[i];
+            sorted[i] = worldRankList[world].RankList[stage].Scores[i];
         }
 
         // 1番小さい数字から詰めるので、階級の数に比例して処理が増えていく
         for (int i = 0; i < elementCount; i++)
         {
-            int minID = GetMinID(tmp1);
-            tmp2[i] = tmp1[minID];		// ソート後の配列作成用配列に、1番数値が小さいものを追加する
-            tmp1[minID] = SingletonMonoBehaviour<TimeManager>.Instance.TimeMax + 1.0f;	// 1番数値が小さかったものを、限界値を超えた数値に変換して配列から除外する
+            int minID = GetMinID(rest);
+            sorted[i] = rest[minID];		// ソート後の配列作成用配列に、1番数値が小さいものを追加する
+            rest[minID] = SingletonMonoBehaviour<TimeManager>.Instance.TimeMax + 1.0f;	// 1番数値が小さかったものを、限界値を超えた数値に変換して配列から除外する
         }
 
         for (int i = 0; i < elementCount; i++)
         {
-            worldRankList[world].RankList[stage].Scores[i] = tmp2[i];
+            worldRankList[world].RankList[stage].Scores[i] = sorted[i];
         }
     }
 
