@@ -29,7 +29,7 @@ namespace ellerix
 			m_MyType = ElementType.Earth;
 			// All elements start available until SetOpenTypeWorld or SetOpenType replaces the
 			// mask.
-			m_OpenType = (int)(ElementType.All);
+			m_OpenType = (int)ElementType.All;
 		}
 	
 		// Update is called once per frame
@@ -67,7 +67,7 @@ namespace ellerix
 			m_OpenType = 0;
             for (int i = 0; i < stageNo; i++)
             {
-				m_OpenType += 1 << (i & 31);
+				m_OpenType += 1 << i;
 			}
 			// stageNo 0 shifts by -1; C# masks the count to 31, which sets the top bit and matches
 			// no element.
