@@ -59,19 +59,19 @@ namespace ellerix
 		}
 
 		/// <summary>
-		/// Opens the first stageNo element bits and selects the newest. Example: stageNo 3 gives
+		/// Opens the first worldNo element bits and selects the newest. Example: worldNo 3 gives
 		/// mask 0b111 and selects Water.
 		/// </summary>
-		public void SetOpenTypeWorld(int stageNo)
+		public void SetOpenTypeWorld(int worldNo)
 		{
 			m_OpenType = 0;
-            for (int i = 0; i < stageNo; i++)
+            for (int i = 0; i < worldNo; i++)
             {
 				m_OpenType += 1 << i;
 			}
-			// stageNo 0 shifts by -1; C# masks the count to 31, which sets the top bit and matches
+			// worldNo 0 shifts by -1; C# masks the count to 31, which sets the top bit and matches
 			// no element.
-			m_MyType = (ElementType)(1 << (stageNo - 1));
+			m_MyType = (ElementType)(1 << (worldNo - 1));
 		}
 		
 		/// <summary>
