@@ -184,7 +184,7 @@ namespace ellerix
 			//タッチしている画面上の座標を取得
 			Vector2 screenPos	= m_TouchManager.TouchPointGrid;
 			//カメラ中心の座標を取得
-			screenPos.y			= m_MainCamera.transform.position.y + CreateHeight / 2.0f;;
+			screenPos.y			= m_MainCamera.transform.position.y + CreateHeight / 2.0f;
 			
 			//生成座標を座標取得
 			m_CreatePos = screenPos + m_CreatePosOffset;
@@ -236,13 +236,13 @@ namespace ellerix
 			//タッチしている画面上の座標を取得
 			Vector2 screenPos	= m_TouchManager.TouchPointGrid;
 			//カメラ中心の座標を取得
-			screenPos.y		= m_MainCamera.transform.position.y + CreateHeight / 2.0f;;
+			screenPos.y		= m_MainCamera.transform.position.y + CreateHeight / 2.0f;
 			
 			//生成座標を座標取得
 			m_CreatePos = screenPos;
 
 			//カメラ中心の座標を取得
-			screenPos.y		= m_MainCamera.transform.position.y - CreateHeight / 2.0f;;
+			screenPos.y		= m_MainCamera.transform.position.y - CreateHeight / 2.0f;
 			// The target keeps the touch x but takes the bottom edge y, and the wind power is
 			// later placed here.
 			m_PowerPos = screenPos;
