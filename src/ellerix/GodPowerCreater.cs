@@ -182,15 +182,15 @@ namespace ellerix
 		void RayCastGuide()
 		{
 			//タッチしている画面上の座標を取得
-			Vector2 screenPos	= m_TouchManager.TouchPointGrid;
+			Vector2 worldPos	= m_TouchManager.TouchPointGrid;
 			//カメラ中心の座標を取得
-			screenPos.y			= m_MainCamera.transform.position.y + CreateHeight / 2.0f;
+			worldPos.y			= m_MainCamera.transform.position.y + CreateHeight / 2.0f;
 			
 			//生成座標を座標取得
-			m_CreatePos = screenPos + m_CreatePosOffset;
+			m_CreatePos = worldPos + m_CreatePosOffset;
 			
 			//下方向にレイを出す
-			var rayCastHit = Physics2D.Raycast(screenPos, new Vector2(0, -1), Screen.height, m_LayerMask);
+			var rayCastHit = Physics2D.Raycast(worldPos, new Vector2(0, -1), Screen.height, m_LayerMask);
 			//ヒットした座標を取得
 			m_PowerPos = rayCastHit.point;
 			
@@ -234,18 +234,18 @@ namespace ellerix
 			PowerPoint.SetActive(true);
 			
 			//タッチしている画面上の座標を取得
-			Vector2 screenPos	= m_TouchManager.TouchPointGrid;
+			Vector2 worldPos	= m_TouchManager.TouchPointGrid;
 			//カメラ中心の座標を取得
-			screenPos.y		= m_MainCamera.transform.position.y + CreateHeight / 2.0f;
+			worldPos.y		= m_MainCamera.transform.position.y + CreateHeight / 2.0f;
 			
 			//生成座標を座標取得
-			m_CreatePos = screenPos;
+			m_CreatePos = worldPos;
 
 			//カメラ中心の座標を取得
-			screenPos.y		= m_MainCamera.transform.position.y - CreateHeight / 2.0f;
+			worldPos.y		= m_MainCamera.transform.position.y - CreateHeight / 2.0f;
 			// The target keeps the touch x but takes the bottom edge y, and the wind power is
 			// later placed here.
-			m_PowerPos = screenPos;
+			m_PowerPos = worldPos;
 			
 			//ガイド画像の座標を更新
 			CreatePoint.transform.position = m_CreatePos + m_CreatePosOffset;
