@@ -73,10 +73,10 @@ namespace ellerix
 			}
 
 			//ぶつかった判定を取る
-			var col = Physics2D.Raycast(m_CreatePos,new Vector2(0,-1), 900, m_LayerMask);
+			var rayCastHit = Physics2D.Raycast(m_CreatePos,new Vector2(0,-1), 900, m_LayerMask);
 
 			//地面より上にいれば
-			if(col.point.y < transform.position.y)
+			if(rayCastHit.point.y < transform.position.y)
 			{
 				Vector3 pos = transform.position;
 				pos.y -= m_FallValue * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale * Time.deltaTime;
@@ -84,11 +84,11 @@ namespace ellerix
 
 
 				//地面を越えていれば
-				if(col.point.y >= transform.position.y)
+				if(rayCastHit.point.y >= transform.position.y)
 				{
 					// Clamps to the ground so the power does not fall through it in one long
 					// frame.
-					transform.position = col.point;
+					transform.position = rayCastHit.point;
 				}
 			}
 
