@@ -73,7 +73,7 @@ namespace ellerix
         GameObject m_CurrentObject;
         public GameObject CurrentObject{get{ return m_CurrentObject; }}
 
-        float twitterTime;
+        float m_TwitterTimeWork;
         float m_TwitterTime = 2.0f;
 
         BaseUI.PushedButton m_PushButton;
@@ -356,16 +356,16 @@ namespace ellerix
 
         void LateUpdateUIButton()
         {
-            if(twitterTime > 0)
+            if(m_TwitterTimeWork > 0)
             {
-                twitterTime -= Time.deltaTime;
+                m_TwitterTimeWork -= Time.deltaTime;
 
-                if (twitterTime <= 0)
+                if (m_TwitterTimeWork <= 0)
                 {
                     // When the countdown ends the current UI's buttons are turned back on;
                     // CurrentUI must be set by then.
                     CurrentUI.ButtonActive(true);
-                    twitterTime = 0;            
+                    m_TwitterTimeWork = 0;            
                 }
             }
 
@@ -394,7 +394,7 @@ namespace ellerix
             {
                 // The Twitter button starts a 2 second countdown before the UI buttons are turned
                 // back on.
-                twitterTime = m_TwitterTime;
+                m_TwitterTimeWork = m_TwitterTime;
             }
         }
 
