@@ -179,7 +179,7 @@ namespace ellerix
 
                 // Compared against the squared length, so a value of 10 means a drag of just over
                 // 3 pixels.
-                if((vec).sqrMagnitude >= m_FlickValue)
+                if(vec.sqrMagnitude >= m_FlickValue)
                 {
                     float dot;
 
