@@ -32,7 +32,7 @@ namespace ellerix
         public float TimeMax { get { return m_TimeMax; } }//見た目0で最大値
         public int GameTime { get { return (int)m_Time; } }
         public int GameTimeMinutes { get { return (int)m_Time / 60; } }
-        public int GameTimeSecond { get { int s =(int) m_Time % 60; return s; } }
+        public int GameTimeSecond { get { return (int)m_Time % 60; } }
         public string TextMinutes { get { return TimeToString(GameTimeMinutes); } }
         public string TextSecond { get { return TimeToString(GameTimeSecond); } }
 
