@@ -80,11 +80,11 @@ namespace ellerix
             }
 
             //変化あるの
-            float sa = Time.time - oldTime;
+            float elapsed = Time.time - oldTime;
             // scale is below 1 when the time since the last step exceeds safeTime; a 0.1 second
             // gap gives 0.05 / 0.1 = 0.5.
-            float scale = safeTime / sa;
-            if (sa > safeTime)
+            float scale = safeTime / elapsed;
+            if (elapsed > safeTime)
             {
                 // On a lag step the game scale is multiplied by scale, and the fast-forward
                 // request is ignored for that step.
