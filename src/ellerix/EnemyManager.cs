@@ -78,9 +78,9 @@ namespace ellerix
 
             obj.transform.parent = transform;
             obj.SetActive(false);
-            var ground = obj.GetComponent<Enemy>();
-            allPool.Add(ground);
-            return ground;
+            var enemy = obj.GetComponent<Enemy>();
+            allPool.Add(enemy);
+            return enemy;
         }
 
         /// <summary>
@@ -136,9 +136,9 @@ namespace ellerix
             }
 
             //空が見つからなかったので追加作成してリストに登録
-            var g = Create(type);
-            containerList[(int)type].Pool.Add(g);
-            return g;
+            var created = Create(type);
+            containerList[(int)type].Pool.Add(created);
+            return created;
         }
 
         /// <summary>
