@@ -184,10 +184,10 @@ namespace ellerix
 
 			// Caps speed at CannonSpeed scaled by time. The threshold is max*max, compared with the
 			// squared speed; at TimeScale 0.5 and CannonSpeed 10 speeds above 5 clamp to 5.
-			float velocityMagnitude = CannonSpeed * CannonSpeed * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale;
+			float maxSqrMagnitude = CannonSpeed * CannonSpeed * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale;
 			float max = CannonSpeed * SingletonMonoBehaviour<TimeManager>.Instance.TimeScale;
 
-			if(velocityMagnitude < rigidbody2D.velocity.sqrMagnitude)
+			if(maxSqrMagnitude < rigidbody2D.velocity.sqrMagnitude)
 			{
 				rigidbody2D.velocity = rigidbody2D.velocity.normalized * max;
 			}
@@ -1400,10 +1400,10 @@ namespace ellerix
 		{
 			Timers[TimerType.LerpVelocity] = 0f;
 			float rise_time = PhysicsSettings.GodPowerWindRiseTime;
-			// past_rate falls from 1 to 0 over the rise, so lift fades linearly; at half of
+			// remain_rate falls from 1 to 0 over the rise, so lift fades linearly; at half of
 			// rise_time the upward speed is half of GodPowerWindForce.
-			float past_rate = 1.0f - timer / rise_time;
-			Velocity.y = PhysicsSettings.GodPowerWindForce * past_rate;
+			float remain_rate = 1.0f - timer / rise_time;
+			Velocity.y = PhysicsSettings.GodPowerWindForce * remain_rate;
 			Velocity.x = CalcBaseMoveSpeed(physicsSettings.GodPowerWindDecay);
 
 			// 頭打ち解消
