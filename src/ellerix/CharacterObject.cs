@@ -153,7 +153,7 @@ namespace ellerix
 
 			transform.localScale = Vector3.one;
 			// Exits 64 units in front of the cannon's muzzle, keeping the current z.
-			Vector3 move = gimmickCannon.transform.position + Direction2.GetVector(gimmickCannon.DirType) * 64.0f;
+			Vector3 move = gimmickCannon.transform.position + Direction2.GetVector(gimmickCannon.DirType) * Constant.GRID_PX;
 			transform.position = new Vector3(move.x,move.y,transform.position.z);
 			gimmickCannon = null;
 		}
@@ -1189,8 +1189,8 @@ namespace ellerix
 			Vector3 characterPosition = transform.position;
 			// The grab zone is 64 units times GrowIvyStopRate each side of the vine; with rate 0.5
 			// that is within 32 units.
-			float ivyMinX = ivyPosition.x - 64.0f * PhysicsSettings.GrowIvyStopRate;
-			float ivyMaxX = ivyPosition.x + 64.0f * PhysicsSettings.GrowIvyStopRate;
+			float ivyMinX = ivyPosition.x - Constant.GRID_PX * PhysicsSettings.GrowIvyStopRate;
+			float ivyMaxX = ivyPosition.x + Constant.GRID_PX * PhysicsSettings.GrowIvyStopRate;
 			
 			bool isIvyPartition = (ivyMinX < characterPosition.x) && (characterPosition.x < ivyMaxX);
 			
