@@ -476,9 +476,7 @@ namespace ellerix
 		{
 			effectsFolder = GameObjectUtil.CreateEmptyObject("EffectFolder", Vector3.zero, gameObject, false);
 
-			GameObject effect = null;
-
-			effect = GameObjectUtil.CreateGameObject(
+			GameObject effect = GameObjectUtil.CreateGameObject(
 				"ellerix/Prefabs/Effect/Character/Anim/FX_Numb",
 				Vector3.zero,
 				effectsFolder,
