@@ -349,27 +349,27 @@ namespace ellerix
       // 判定結果の反映
       if( right )
       {
-        m_HitRay += 1;
+        m_HitRay += (int)HitState.GroundRight;
       }
       if( left )
       {
-        m_HitRay += 2;
+        m_HitRay += (int)HitState.GroundLeft;
       }
       if( rightK )
       {
-        m_HitRay += 16;
+        m_HitRay += (int)HitState.SlopeRight;
       }
       if( leftK )
       {
-        m_HitRay += 32;
+        m_HitRay += (int)HitState.SlopeLeft;
       }
       if( isRight )
       {
-        m_HitRay += 8;
+        m_HitRay += (int)HitState.WallLeft;
       }
       if( isLeft )
       {
-        m_HitRay += 4;
+        m_HitRay += (int)HitState.WallRight;
       }
     }
 
@@ -385,7 +385,7 @@ namespace ellerix
       m_Rigitbody2d.velocity = new Vector2( 0, -m_FallValue ) * ellerix.SingletonMonoBehaviour<ellerix.TimeManager>.Instance.TimeScale;
 
       // 地面に接触していなければ落下状態へ
-      if( ( m_HitRay & 3 ) == 0 )
+      if( ( m_HitRay & (int)HitState.Ground ) == 0 )
       {
         ChangeStateFall();
       }
@@ -408,17 +408,17 @@ namespace ellerix
       m_Rigitbody2d.velocity = new Vector2( moveX, -m_FallValue ) * ellerix.SingletonMonoBehaviour<ellerix.TimeManager>.Instance.TimeScale;
 
       // 斜面から下りてきたら
-      if( m_HitCol == 32 && ( m_HitRay & 48 ) != 0 )
+      if( m_HitCol == (int)HitState.SlopeLeft && ( m_HitRay & (int)HitState.Slope ) != 0 )
       {
         Sound.Play( SE.FX_ROCK, this.transform.position );
         ChangeStateRoll( -Vector2.right );
       }
-      else if( m_HitCol == 16 && ( m_HitRay & 48 ) != 0 )
+      else if( m_HitCol == (int)HitState.SlopeRight && ( m_HitRay & (int)HitState.Slope ) != 0 )
       {
         Sound.Play( SE.FX_ROCK, this.transform.position );
         ChangeStateRoll( Vector2.right );
       }
-      else if( m_HitCol == 3 || ( m_HitRay & 3 ) != 0 )
+      else if( m_HitCol == (int)HitState.Ground || ( m_HitRay & (int)HitState.Ground ) != 0 )
       {
         Sound.Play( SE.FX_ROCK, this.transform.position );
         ChangeStateStay();
@@ -430,19 +430,19 @@ namespace ellerix
     {
       Vector2 moveVec = m_RollVec;
       // Without flat-ground contact, that is on a slope, speed drops to 55%.
-      if( ( m_HitCol & 3 ) == 0 )
+      if( ( m_HitCol & (int)HitState.Ground ) == 0 )
       {
         moveVec *= 0.55f;
       }
       m_Rigitbody2d.velocity = moveVec * m_MoveValue * ellerix.SingletonMonoBehaviour<ellerix.TimeManager>.Instance.TimeScale;
       // Moving right stops on bit 4, a wall met by the rightward rays. Moving left stops on bit 8.
-      if( m_RollVec.x > 0 && ( m_HitRay & 4 ) != 0 )
+      if( m_RollVec.x > 0 && ( m_HitRay & (int)HitState.WallRight ) != 0 )
       {
         // 右に移動中に左に当たっていたら
         ChangeStateStay();
         Sound.Play( SE.FX_ROCK_WALL, this.transform.position );
       }
-      else if( m_RollVec.x < 0 && ( m_HitRay & 8 ) != 0 )
+      else if( m_RollVec.x < 0 && ( m_HitRay & (int)HitState.WallLeft ) != 0 )
       {
         // 左に移動中に右にあたっていたら
         ChangeStateStay();
@@ -639,13 +639,13 @@ namespace ellerix
       m_Rigitbody2d.velocity = m_RollVec * m_CannonValue * ellerix.SingletonMonoBehaviour<ellerix.TimeManager>.Instance.TimeScale;
 
       // 右に移動中に左に当たっていたら
-      if( m_RollVec.x > 0 && ( m_HitRay & 4 ) != 0 )
+      if( m_RollVec.x > 0 && ( m_HitRay & (int)HitState.WallRight ) != 0 )
       {
         ChangeStateStay();
       }	
 
       // 左に移動中に右にあたっていたら
-      else if( m_RollVec.x < 0 && ( m_HitRay & 8 ) != 0 )
+      else if( m_RollVec.x < 0 && ( m_HitRay & (int)HitState.WallLeft ) != 0 )
       {
         ChangeStateStay();
       }
