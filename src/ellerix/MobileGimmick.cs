@@ -39,7 +39,7 @@ namespace ellerix
 			if (gimmick != null)
 			{
 				gimmick.Init(gInfo);
-				mobileObj = gimmick as IMobile;
+				mobileObj = gimmick;
 				mobileObj.SetMobile(this);
 
 				mobileTransform = gimmick.transform;
@@ -59,7 +59,7 @@ namespace ellerix
 			if (ground != null)
 			{
 				ground.Init(gInfo);
-				mobileObj = ground as IMobile;
+				mobileObj = ground;
 				mobileObj.SetMobile(this);
 
 				mobileTransform = ground.transform;

@@ -211,8 +211,7 @@ namespace ellerix
 
             foreach (var item in items)
             {
-                // Matching is by name substring only, so any sibling whose name contains Mobile or
-                // Bridge must implement ISwitchTarget or the cast in CreateGimmick fails.
+                // Matching is by name substring only.
                 if (item.name.Contains("Mobile") || item.name.Contains("Bridge"))
                 {
                     CreateGimmick(item);
@@ -235,8 +234,7 @@ namespace ellerix
 
             gimmick.Init(child);
 
-            // The cast throws if the gimmick type does not implement ISwitchTarget.
-            targetObjects.Add((ISwitchTarget)gimmick);
+            targetObjects.Add(gimmick);
         }
 
         /// <summary>
@@ -490,9 +488,7 @@ namespace ellerix
             foreach (var item in triggerEvent.EnterColliders)
             {
                 var gimmick = GetAttachGimmickComponent(item.transform.parent.gameObject);
-                // Assumes the collider parent carries a gimmick implementing ISwitchTrigger;
-                // otherwise the cast throws.
-                triggerObjects.Add((ISwitchTrigger)gimmick);
+                triggerObjects.Add(gimmick);
             }
             UpdateSwitch();
             // Both calls are always made. Each one returns early for the switch type it does not
@@ -570,7 +566,7 @@ namespace ellerix
             foreach (var item in triggerEvent.ExitColliders)
             {
                 var gimmick = GetAttachGimmickComponent(item.transform.parent.gameObject);
-                triggerObjects.Remove((ISwitchTrigger)gimmick);
+                triggerObjects.Remove(gimmick);
             }
             UpdateSwitch();
         }
