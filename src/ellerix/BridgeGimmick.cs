@@ -86,8 +86,8 @@ namespace ellerix
 				timer += Time.deltaTime * TimeManager.Instance.TimeScale;
 				// LerpAngle takes the short way round, so 350 to 10 degrees turns 20 degrees, not
 				// 340.
-				float turnAngle = Mathf.LerpAngle( startTurn, endTurn, timer / turningTime );
-				childBridge.MoveRotation( turnAngle );
+				float angle = Mathf.LerpAngle( startTurn, endTurn, timer / turningTime );
+				childBridge.MoveRotation( angle );
 				
 				// 回転終了判定
 				if ( timer >= turningTime ) {

@@ -546,9 +546,9 @@ namespace ellerix
 			Sound.Play(SE.IVY_SHRINK, transform.position, 0);
 
 			//	しおれる
-			GameObject col = Instantiate(Resources.Load("ellerix/Prefabs/Effect/Gimmick/BigSmoke")) as GameObject;
+			GameObject smoke = Instantiate(Resources.Load("ellerix/Prefabs/Effect/Gimmick/BigSmoke")) as GameObject;
 			// Smoke is placed at the base position from info, not the current transform.
-			col.transform.position = info.transform.position;
+			smoke.transform.position = info.transform.position;
 
 			SetShrink();
 		}

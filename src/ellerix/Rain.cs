@@ -80,12 +80,12 @@ namespace ellerix
 			{
 				// Only looks m_FallDistance ahead. The hit point is stored once and not checked
 				// again, so the drop ends at that point even if the surface moves.
-				var col = Physics2D.Raycast(pos,new Vector2(0,-1), m_FallDistance, m_LayerMask);
+				var hit = Physics2D.Raycast(pos,new Vector2(0,-1), m_FallDistance, m_LayerMask);
 
 				//ヒットしていれば
-				if(col.transform != null)
+				if(hit.transform != null)
 				{
-					m_HitPoint = col.point;
+					m_HitPoint = hit.point;
 				}
 			}
 			else
