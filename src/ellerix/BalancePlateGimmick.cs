@@ -79,8 +79,8 @@ namespace ellerix
 			defaultPos = info.transform.position;
 			// Ranges are given in 64-unit tiles; a bottom range of 2 puts bottomPos 128 units
 			// below the start.
-			bottomPos = defaultPos - new Vector3( 0, info.Param.BalanceBottomRange * 64f, 0 );
-			topPos = defaultPos + new Vector3( 0, info.Param.BalanceTopRange * 64f, 0 );
+			bottomPos = defaultPos - new Vector3( 0, info.Param.BalanceBottomRange * Constant.GRID_PX, 0 );
+			topPos = defaultPos + new Vector3( 0, info.Param.BalanceTopRange * Constant.GRID_PX, 0 );
 			
 			nowMass = 0;
 			triggerObjects.Clear();

@@ -185,7 +185,7 @@ namespace ellerix
 			PhysicsManager.HitStageInfo hitInfo = PhysicsManager.Instance.GetStageHitInfo( startPos, rayDir, Direction2.GetVector2( dirType ), layerMaskRock );
 			// A rock within 64 units (one tile) in the firing direction blocks the shot; the
 			// launch is retried and the bullet stays inside.
-			if ( hitInfo.IsHit && PhysicsManager.IsHitLength( startPos, hitInfo.Ray.point, 64f ) ) {
+			if ( hitInfo.IsHit && PhysicsManager.IsHitLength( startPos, hitInfo.Ray.point, Constant.GRID_PX ) ) {
 				// 岩の隙間が狭く、発射に失敗した場合
 				Sound.Play( SE.CANNON_SHOT_BLOCKED, transform.position );
 				

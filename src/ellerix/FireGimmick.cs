@@ -59,8 +59,8 @@ namespace ellerix
 				col.enabled = true;
 				// Height is in 64-unit tiles and the box grows upward from the base. For height 3:
 				// size 64x192, centre raised by 64.
-				col.center = new Vector2( 0, ( height - 1 ) * 64f / 2 );
-				col.size = new Vector2( 64f, 64f * height );
+				col.center = new Vector2( 0, ( height - 1 ) * Constant.GRID_PX / 2 );
+				col.size = new Vector2( Constant.GRID_PX, Constant.GRID_PX * height );
 			}
 
 			effect.gameObject.SetActive( true );

@@ -21,7 +21,7 @@ namespace ellerix
 			base.StartEffect ();
 
 			//エフェクトの表示優先度
-			GetComponent<TrailRenderer>().sortingOrder = 60;
+			GetComponent<TrailRenderer>().sortingOrder = (int)SortingLayerID.GP_Wind;
 
 			//ランダムの初動にする
 			Vector3 pos = transform.position;
