@@ -41,11 +41,10 @@ namespace ellerix
             Application.targetFrameRate = buildSettings.FrameRate;
             // Keeps the physics step equal to one render frame; for example, 60 fps gives 0.01667
             // s.
-            Time.fixedDeltaTime = 1.0f / (float)buildSettings.FrameRate;
+            Time.fixedDeltaTime = 1.0f / buildSettings.FrameRate;
 
             SceneManager.Instance.RequestScene(SceneManager.SceneType.Game);
-            Rect n_Main = calcAspect();
-            Camera.main.rect = n_Main;
+            Camera.main.rect = calcAspect();
 
             scrollCam = Camera.main.GetComponent<ScrollCamera>();
         }
@@ -60,8 +59,7 @@ namespace ellerix
 
         void Update()
         {
-            Rect n_Main = calcAspect();
-            Camera.main.rect = n_Main;
+            Camera.main.rect = calcAspect();
 
 
             // シーンの更新.
@@ -97,29 +95,29 @@ namespace ellerix
         /// </summary>
         public Rect calcAspect()
         {
-            float n_AspectHeight = (float)buildSettings.ScreenWidth / (float)buildSettings.ScreenHeight;
-            float n_RealHeight = (float)Screen.width / (float)Screen.height;
-            float n_height = n_RealHeight / n_AspectHeight;
+            float n_TargetAspect = (float)buildSettings.ScreenWidth / buildSettings.ScreenHeight;
+            float n_ScreenAspect = (float)Screen.width / Screen.height;
+            float n_Ratio = n_ScreenAspect / n_TargetAspect;
             Rect n_Camrect = new Rect(0, 0, 1, 1);
 
             //縮める場合
-            if (1.0f > n_height)
+            if (1.0f > n_Ratio)
             {
                 n_Camrect.x = 0.0f;
                 n_Camrect.width = 1.0f;
 
-                n_Camrect.y = (1.0f - n_height) / 2.0f;
-                n_Camrect.height = n_height;
+                n_Camrect.y = (1.0f - n_Ratio) / 2.0f;
+                n_Camrect.height = n_Ratio;
             }
             //延ばす場合
             else
             {
                 // For a wider screen, the inverse ratio becomes the width, centered horizontally;
                 // for example, 1.25 gives width 0.8 at x 0.1.
-                n_height = 1.0f / n_height;
+                n_Ratio = 1.0f / n_Ratio;
 
-                n_Camrect.x = (1.0f - n_height) / 2.0f;
-                n_Camrect.width = n_height;
+                n_Camrect.x = (1.0f - n_Ratio) / 2.0f;
+                n_Camrect.width = n_Ratio;
                 n_Camrect.y = 0;
                 n_Camrect.height = 1;
             }
