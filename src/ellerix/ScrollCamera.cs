@@ -125,12 +125,12 @@ public class ScrollCamera : MonoBehaviour
 	// 指定したステージへスクロールする
     public void StageScroll(Vector3 stagePos)
     {
-        Vector3 cameraSize = new Vector3(
-                    64.0f * (Constant.GRID_SIZE.x / 2.0f - 1.0f),
+        Vector3 cameraOffset = new Vector3(
+                    Constant.GRID_PX * (Constant.GRID_SIZE.x / 2.0f - 1.0f),
                     Constant.STAGE_PX.y / 2.0f,
                     originPos.z);
 
-        ScrollTo(stagePos, cameraSize);
+        ScrollTo(stagePos, cameraOffset);
     }
 }
 
