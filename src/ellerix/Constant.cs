@@ -16,7 +16,7 @@ public static class Constant
 	public static Vector2 GRID_SIZE = new Vector2( 13f, 10f );
 
 	// ステージサイズいろんな単位
-	public static Vector2 STAGE_PX = (Vector2)( new Vector3( GRID_SIZE.x * GRID_PX, GRID_SIZE.y * GRID_PX ) );
+	public static Vector2 STAGE_PX = new Vector2( GRID_SIZE.x * GRID_PX, GRID_SIZE.y * GRID_PX );
 	#endregion
 	#region Path
 
