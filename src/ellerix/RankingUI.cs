@@ -94,8 +94,7 @@ public class RankingUI : BaseUI {
 		{
 			rankingArray[i].SetID(i);
 			// Assumes each stage has at least RankingMax scores.
-			float s = gameData.WorldRankList[nowWorld].RankList[selectStage].Scores[i];
-			rankingArray[i].SetScore((float)s);
+			rankingArray[i].SetScore(gameData.WorldRankList[nowWorld].RankList[selectStage].Scores[i]);
 		}
 		worldLabel.UpdateSelect(selectStage);
 

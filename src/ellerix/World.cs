@@ -57,9 +57,8 @@ public class World : MonoBehaviour
 			go.transform.position = pos;
 
 			// リストに登録.
-			Stage comp = go.GetComponent<Stage>();
 			// Stores GetComponent's result directly, so a prefab without Stage adds null.
-			stageList.Add( comp );
+			stageList.Add( go.GetComponent<Stage>() );
 		}
 	}
 

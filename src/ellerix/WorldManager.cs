@@ -75,8 +75,7 @@ namespace ellerix
             {
                 // One title stage is created per world prefab, matching the worldCounter indexes
                 // used by ScrollWorld.
-                Stage s = LoadStage("StageTitle");
-                titleStageList.Add(s);
+                titleStageList.Add(LoadStage("StageTitle"));
             }
         }
 
@@ -91,9 +90,7 @@ namespace ellerix
 
                 obj.transform.SetParent(transform);
 
-                World world = obj.GetComponent<World>();
-
-                worldList.Add(world);
+                worldList.Add(obj.GetComponent<World>());
             }
         }
 
