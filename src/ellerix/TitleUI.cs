@@ -6,7 +6,7 @@ namespace ellerix
 public class TitleUI : BaseUI
 {
 	private StageSelect stageSelect;
-	private WorldLabel worldSelect;
+	private WorldLabel worldLabel;
 
 	private GameObject logoI;
 	private GameObject logoYou;
@@ -16,7 +16,7 @@ public class TitleUI : BaseUI
 	protected override void AwakeThis()
 	{
 		stageSelect = GetComponentInChildren<StageSelect>();
-		worldSelect = GetComponentInChildren<WorldLabel>();
+		worldLabel = GetComponentInChildren<WorldLabel>();
 
 		logoI = transform.FindChild( "TitleLogo/I" ).gameObject;
 		logoYou = transform.FindChild( "TitleLogo/You" ).gameObject;
@@ -53,7 +53,7 @@ public class TitleUI : BaseUI
 		// Brings stage buttons in line with any newly unlocked stages.
 		stageSelect.UpdateContent();
 		// Passing -1 only matters when the label shows a number.
-		worldSelect.UpdateSelect( -1 );
+		worldLabel.UpdateSelect( -1 );
 	}
 
 	/// <summary>
