@@ -26,14 +26,14 @@ namespace ellerix
 			{
 				Vector3 pos = new Vector3 (0f,
 					i * Constant.STAGE_PX.y, 0f);
-				string worldNo = "World";
-				worldNo += (i + 1).ToString () + "/";
+				string worldFolder = "World";
+				worldFolder += (i + 1).ToString () + "/";
 
 				if (WorldBGObjects [i] == null)
 					continue;
 
 				var obj = (GameObject)Instantiate(
-					Resources.Load ("ellerix/Prefabs/Background/" + worldNo + WorldBGObjects [i].name),
+					Resources.Load ("ellerix/Prefabs/Background/" + worldFolder + WorldBGObjects [i].name),
 					pos,
 					Quaternion.identity);
 

@@ -55,8 +55,8 @@ namespace ellerix
         protected virtual void UpdateEffect()
         {
             // Scaled by TimeManager, so a time scale of zero stops the effect from expiring.
-            float nowTime = Time.deltaTime * TimeManager.Instance.TimeScale;
-            m_LifeTime -= nowTime;
+            float elapsed = Time.deltaTime * TimeManager.Instance.TimeScale;
+            m_LifeTime -= elapsed;
             
             if (m_LifeTime <= 0.0f)
             {

@@ -138,9 +138,9 @@ namespace ellerix
 					0f
 					);
 
-				// Integer Range excludes the maximum, so val is always a valid index.
-				var val = UnityEngine.Random.Range(0, worldEnvList[selectedWorld].RandomClip.Count);
-				Sound.Play(worldEnvList[selectedWorld].RandomClip[val], pos, 0);
+				// Integer Range excludes the maximum, so index is always in range.
+				var index = UnityEngine.Random.Range(0, worldEnvList[selectedWorld].RandomClip.Count);
+				Sound.Play(worldEnvList[selectedWorld].RandomClip[index], pos, 0);
 
 				randomTime = UnityEngine.Random.Range(randomMinSec, randomMaxSec);
 				randomTimer = 0f;

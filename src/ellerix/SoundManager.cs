@@ -144,15 +144,15 @@ namespace ellerix{
 		/// </summary>
 		public void Pause(string name, int id)
 		{
-			SoundPlayer play = GetSoundPlayer(name);
-			play.PauseByOrder(id);
+			SoundPlayer player = GetSoundPlayer(name);
+			player.PauseByOrder(id);
 
 		}
 
 		public void Resume(string name, int id)
 		{
-			SoundPlayer play = GetSoundPlayer(name);
-			play.Resume(id);
+			SoundPlayer player = GetSoundPlayer(name);
+			player.Resume(id);
 		}
 
 		// BGMの再生
